@@ -538,27 +538,27 @@ public class GuiSystem : MonoBehaviour {
 			GUI.Label(new Rect(subPixelOffset + 0, i * pixelOffset, 250, buttonDim.y), "Select your car:");
 
 			if (null != currentSelectedCar) {
-				// Clicking the category jumps to the first index of that category: Jeep 0, SUV 10,
-				// Truck 20, Bus 25. The car order in carPrefabs must match these numbers.
+				// Clicking the category jumps to the first index of that category: Monster Trucks 0, Rat
+				// Buggies 10, Heavy Trucks 20, Busses 25. The car order in carPrefabs must match these numbers.
 				if (CompoundControls.SoundButton(new Rect(subPixelOffset + 420, i * pixelOffset, 180, buttonDim.y), ((string) ("" + currentSelectedCar.GetComponent<Car>().carCategory).Replace("_", " ")))) {
 					if (null != currentSelectedCar) {
 						switch(currentSelectedCar.GetComponent<Car>().carCategory) {
-							case Car.CarCategory.SUV:
+							case CarCategory.Rat_Buggies:
 								GameManager.GetInstance().selectedCar = 10;
 								GameManager.GetInstance().SaveCurrentlySelectedCar();
 								StartCoroutine(ShowDemoCar(true));
 								break;
-							case Car.CarCategory.Truck:
+							case CarCategory.Heavy_Trucks:
 								GameManager.GetInstance().selectedCar = 20;
 								GameManager.GetInstance().SaveCurrentlySelectedCar();
 								StartCoroutine(ShowDemoCar(true));
 								break;
-							case Car.CarCategory.Bus:
+							case CarCategory.Busses:
 								GameManager.GetInstance().selectedCar = 25;
 								GameManager.GetInstance().SaveCurrentlySelectedCar();
 								StartCoroutine(ShowDemoCar(true));
 								break;
-							case Car.CarCategory.Jeep:
+							case CarCategory.Monster_Trucks:
 								GameManager.GetInstance().selectedCar = 0;
 								GameManager.GetInstance().SaveCurrentlySelectedCar();
 								StartCoroutine(ShowDemoCar(true));

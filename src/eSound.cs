@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Sound indexes used by the GUI controls.
+/// </summary>
+public class eSound {
+	public const int FatButton = (int)Sounds.Button_Click;
+}
