@@ -252,7 +252,7 @@ public class GameManager : MonoBehaviour
             // The unlock message is chosen only the first time this track is won, because won is
             // set to true just below.
             if (!trackDatabase.cupRaces[GuiSystem.GetInstance().GetSelectedCup()].cupTracks[GuiSystem.GetInstance().GetSelectedRace()].won)
-                if (4 == GuiSystem.GetInstance().GetSelectedCup() && 4 == GuiSystem.GetInstance().GetSelectedRace()) //only give bonus by finishing CZECH_CUB last track for the first time
+                if (3 == GuiSystem.GetInstance().GetSelectedCup() && 4 == GuiSystem.GetInstance().GetSelectedRace()) //only give bonus by finishing the last cup's last track for the first time
                     HUDRaceOverManager.GetInstance().SetUnlockStatus("All Tracks unlocked - Bonus Cars unlocked: 2 Busses");
                 else
                     HUDRaceOverManager.GetInstance().SetUnlockStatus("You have beaten this track!");
@@ -319,7 +319,7 @@ public class GameManager : MonoBehaviour
     public void PrepareRemoveCars()
     {
         for (int i = 0; i < activeCars.Count; i++)
-            ((Car)activeCars[i]).FadeOutEngineSound();
+            ((Car)activeCars[i]).StartCoroutine(((Car)activeCars[i]).FadeOutEngineSound());
 
         for (int i = 0; i < rankingNumbers.Length; i++)
             rankingNumbers[i].transform.position = new Vector3(0, -500, 0); //move it out of view
@@ -522,7 +522,7 @@ public class GameManager : MonoBehaviour
             Car carComp = (Car)c.GetComponent(typeof(Car));
             carComp.SetupStartWaypoint();
             if (!DEBUG_START)
-                carComp.LockRigidbody();
+                carComp.StartCoroutine(carComp.LockRigidbody());
         }
 
         if (!DEBUG_START)

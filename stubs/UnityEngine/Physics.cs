@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics (UnityEngine), plain and headless.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -175,7 +176,7 @@ namespace UnityEngine
 
 		static List<Box> boxes = new List<Box>();
 		static int boxFrame = -1;
-		static HashSet<long> contacts = new HashSet<long>(), triggers = new HashSet<long>();
+		static HashSet<Pair> contacts = new HashSet<Pair>(), triggers = new HashSet<Pair>();
 
 		static Box MakeBox(Collider col)
 		{
@@ -359,10 +360,13 @@ namespace UnityEngine
 			Impulse(ra, -t * jt, p, spin); Impulse(rb, t * jt, p, spin);
 		}
 
-		static long Key(Collider a, Collider b)
+		// An unordered pair of colliders, compared by reference.
+		struct Pair : IEquatable<Pair>
 		{
-			long x = a.GetInstanceID(), y = b.GetInstanceID();
-			return x < y ? (x << 32) | (uint)y : (y << 32) | (uint)x;
+			public Collider a, b;
+			public Pair(Collider a, Collider b) { this.a = a; this.b = b; }
+			public bool Equals(Pair o) { return ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b) || ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a); }
+			public override int GetHashCode() { return RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b); }
 		}
 
 		class Contact { public Box a, b; public Vector3 n, p, v; }
@@ -373,7 +377,7 @@ namespace UnityEngine
 			foreach (Rigidbody r in Engine.Live<Rigidbody>()) r.Integrate(dt);
 			List<Box> all = Boxes(true);
 			List<Box> bodies = all.FindAll(b => b.rb != null);
-			HashSet<long> newContacts = new HashSet<long>(), newTriggers = new HashSet<long>();
+			HashSet<Pair> newContacts = new HashSet<Pair>(), newTriggers = new HashSet<Pair>();
 			List<Contact> entered = new List<Contact>();
 			for (int it = 0; it < Iterations; it++)
 				foreach (Box a in bodies)
@@ -384,7 +388,7 @@ namespace UnityEngine
 						if (!a.Dynamic && !b.Dynamic) continue;
 						if (!Overlap(a, b, Margin, out Vector3 n, out float depth)) continue;
 						Vector3 p = ContactPointOf(a, b, n, depth);
-						long key = Key(a.col, b.col);
+						Pair key = new Pair(a.col, b.col);
 						if (newContacts.Add(key) && !contacts.Contains(key))
 							entered.Add(new Contact { a = a, b = b, n = n, p = p, v = PointVelocity(a, p, true) - PointVelocity(b, p, true) });
 						if (depth > 0) Resolve(a, b, n, depth, p);
@@ -394,8 +398,10 @@ namespace UnityEngine
 				foreach (Box b in all)
 				{
 					if (b.rb == a.rb || a.col.isTrigger == b.col.isTrigger) continue;
-					if (!Overlap(a, b, 0, out Vector3 n, out float depth)) continue;
-					long key = Key(a.col, b.col);
+					bool ov = Overlap(a, b, 0, out Vector3 n, out float depth);
+					if (DBG && b.col.go.layer == 8 && Mathf.Abs(Vector3.Dot(a.c - b.c, b.a[2])) < 1.5f && Mathf.Abs(Vector3.Dot(a.c - b.c, b.a[0])) < 12) Engine.Print("DBGT t=" + Time.time.ToString("F2") + " " + a.owner.name + " wp " + b.owner.GetInstanceID() + " ov " + ov + " ac " + a.c + " ae " + a.e + " bc " + b.c + " be " + b.e + " min " + a.min + b.min + " max " + a.max + b.max);
+					if (!ov) continue;
+					Pair key = new Pair(a.col, b.col);
 					if (newTriggers.Add(key) && !triggers.Contains(key)) triggered.Add(new[] { a, b });
 				}
 			contacts = newContacts;
