@@ -27,7 +27,8 @@ public class Wheel : MonoBehaviour {
 		isGrounded = false;
 		float nearest = length;
 		foreach(RaycastHit h in Physics.RaycastAll(transform.position, -transform.up, length)){
-			if(h.collider.isTrigger || h.collider.attachedRigidbody == body) continue;
+			// Triggers, the car's own colliders and surfaces the wheel meets from the side are skipped.
+			if(h.collider.isTrigger || h.collider.attachedRigidbody == body || Vector3.Dot(h.normal, transform.up) < 0.5f) continue;
 			if(h.distance <= nearest){
 				nearest = h.distance;
 				hit = h;

@@ -21,6 +21,8 @@ public sealed class GameRun : IDisposable
 		else SceneBuilder.BuildSingle(script);
 	}
 
+	public string Printed { get { return output.ToString(); } }
+
 	// Runs the commands and returns what they printed.
 	public string Do(params string[] commands)
 	{
