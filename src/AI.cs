@@ -49,7 +49,6 @@ public class AI : MonoBehaviour {
 		// 3 s on the side or roof) puts the car back on its last waypoint.
 		float distance = Vector3.Distance(transform.position, car.destinationPoint);
 		if(car.destinationPoint != lastPoint){
-			if(System.Environment.GetEnvironmentVariable("PHYSDBG") != null) System.Console.WriteLine("DBGAI t=" + Time.time + " " + gameObject.name + " dest " + car.destination.GetInstanceID() + " " + car.destinationPoint + " lap " + car.lap + " y " + transform.position.y);
 			lastPoint = car.destinationPoint;
 			lastDistance = distance;
 			stuckTime = Time.time;
@@ -58,10 +57,8 @@ public class AI : MonoBehaviour {
 			lastDistance = distance;
 			stuckTime = Time.time;
 		}
-		if(System.Environment.GetEnvironmentVariable("PHYSDBG") != null && transform.up.y < 0.3f && Time.time - uprightTime < 0.03f) System.Console.WriteLine("DBGFLIP t=" + Time.time + " " + gameObject.name + " " + car.carName + " at " + transform.position + " up " + transform.up + " fwd " + transform.forward + " v " + rigidbody.velocity + " w " + rigidbody.angularVelocity + " st " + car.steeringInput + " g " + car.wheels[0].isGrounded + car.wheels[1].isGrounded + car.wheels[2].isGrounded + car.wheels[3].isGrounded);
 		if(transform.up.y > 0.3f) uprightTime = Time.time;
 		if(Time.time - uprightTime > 3 || Time.time - stuckTime > 6){
-			if(System.Environment.GetEnvironmentVariable("PHYSDBG") != null) System.Console.WriteLine("DBGAI t=" + Time.time + " reset " + name + " " + gameObject.name + " at " + transform.position + " up " + transform.up + " dest " + car.destinationPoint + " upright " + (Time.time - uprightTime) + " car " + car.carName + " v " + rigidbody.velocity + " ms " + car.motorSpeed + " st " + car.steeringInput + " kin " + rigidbody.isKinematic + " hb " + car.wheels[0].brake + " g " + car.wheels[0].isGrounded + car.wheels[3].isGrounded + " sl " + car.speedLimiter);
 			car.ResetCar();
 			// Cars put back on the same waypoint are spread across its width and dropped from 1 unit.
 			if(car.lastDestination) transform.position = car.lastDestination.transform.TransformPoint(new Vector3(Random.Range(-0.35f, 0.35f), 0, 0)) + Vector3.up;

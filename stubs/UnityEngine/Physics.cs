@@ -159,7 +159,6 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		static bool DBG = Environment.GetEnvironmentVariable("PHYSDBG") != null;
 		const int Iterations = 4;
 		const float Margin = 0.03f, Friction = 0.5f, Bounce = 0.3f;
 
@@ -398,9 +397,7 @@ namespace UnityEngine
 				foreach (Box b in all)
 				{
 					if (b.rb == a.rb || a.col.isTrigger == b.col.isTrigger) continue;
-					bool ov = Overlap(a, b, 0, out Vector3 n, out float depth);
-					if (DBG && b.col.go.layer == 8 && Mathf.Abs(Vector3.Dot(a.c - b.c, b.a[2])) < 1.5f && Mathf.Abs(Vector3.Dot(a.c - b.c, b.a[0])) < 12) Engine.Print("DBGT t=" + Time.time.ToString("F2") + " " + a.owner.name + " wp " + b.owner.GetInstanceID() + " ov " + ov + " ac " + a.c + " ae " + a.e + " bc " + b.c + " be " + b.e + " min " + a.min + b.min + " max " + a.max + b.max);
-					if (!ov) continue;
+					if (!Overlap(a, b, 0, out Vector3 n, out float depth)) continue;
 					Pair key = new Pair(a.col, b.col);
 					if (newTriggers.Add(key) && !triggers.Contains(key)) triggered.Add(new[] { a, b });
 				}
@@ -408,13 +405,11 @@ namespace UnityEngine
 			triggers = newTriggers;
 			foreach (Contact c in entered)
 			{
-				if (DBG) Engine.Print("DBG t=" + Time.time.ToString("F2") + " col " + c.a.owner.name + "/" + c.b.owner.name + " rv " + c.v.magnitude.ToString("F1") + " n " + c.n + " p " + c.p);
 				Engine.SendMessage(c.a.owner, "OnCollisionEnter", MakeCollision(c.b, c.a, c.v, c.n, c.p));
 				Engine.SendMessage(c.b.owner, "OnCollisionEnter", MakeCollision(c.a, c.b, -c.v, -c.n, c.p));
 			}
 			foreach (Box[] t in triggered)
 			{
-				if (DBG) Engine.Print("DBG t=" + Time.time.ToString("F2") + " trig " + t[0].owner.name + "/" + t[1].owner.name + " " + t[1].owner.GetInstanceID());
 				Engine.SendMessage(t[0].owner, "OnTriggerEnter", t[1].col);
 				Engine.SendMessage(t[1].owner, "OnTriggerEnter", t[0].col);
 			}

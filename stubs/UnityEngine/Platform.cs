@@ -12,14 +12,15 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>(), once = new HashSet<string>();
+		static HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+		static List<string> pressed = new List<string>(), releaseNext = new List<string>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		static List<KeyValuePair<string, bool>> queued = new List<KeyValuePair<string, bool>>();
 
-		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); once.Clear(); axes.Clear(); queued.Clear(); }
+		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); pressed.Clear(); releaseNext.Clear(); axes.Clear(); queued.Clear(); }
 
 		// Button NAME down for one frame.
-		internal static void Press(string name) { queued.Add(new KeyValuePair<string, bool>(name, true)); once.Add(name); }
+		internal static void Press(string name) { queued.Add(new KeyValuePair<string, bool>(name, true)); pressed.Add(name); }
 		internal static void Hold(string name, float value)
 		{
 			if (name == "Horizontal" || name == "Vertical") axes[name] = Mathf.Clamp(value, -1, 1);
@@ -35,15 +36,17 @@ namespace UnityEngine
 		{
 			down.Clear();
 			up.Clear();
-			foreach (string n in new List<string>(held)) if (once.Contains(n) && !Queued(n)) { held.Remove(n); once.Remove(n); up.Add(n); }
+			foreach (string n in releaseNext) if (held.Remove(n)) up.Add(n);
+			releaseNext.Clear();
 			foreach (KeyValuePair<string, bool> q in queued)
 			{
 				if (q.Value && held.Add(q.Key)) down.Add(q.Key);
 				else if (!q.Value && held.Remove(q.Key)) up.Add(q.Key);
 			}
 			queued.Clear();
+			releaseNext.AddRange(pressed);
+			pressed.Clear();
 		}
-		static bool Queued(string n) { foreach (KeyValuePair<string, bool> q in queued) if (q.Key == n) return true; return false; }
 
 		public static bool GetButton(string name) { return held.Contains(name); }
 		public static bool GetButtonDown(string name) { return down.Contains(name); }
