@@ -59,6 +59,7 @@ public static partial class SceneBuilder {
 		car.maxSteeringAngle = d.maxSteeringAngle;
 		car.highSpeed = d.highSpeed;
 		car.maxMotorSpeed = d.maxMotorSpeed;
+		car.motorDrag = 0.5f;
 		car.minTorque = d.minTorque;
 		car.maxTorque = d.maxTorque;
 		car.suspensionForce = (int)d.suspensionForce;

@@ -97,7 +97,6 @@ public class FreeDriveTests
 	{
 		using (GameRun g = new GameRun())
 		{
-			Random.seed = 7;
 			RaceTests.StartRace(g, 0, 0);
 			Transform target = GameManager.GetInstance().cameraTargetPoint.transform;
 			Transform chase = GameObject.Find("Chase Camera").transform;

@@ -17,6 +17,7 @@ public sealed class GameRun : IDisposable
 		PrefsDir = prefsDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_PREFS_DIR", PrefsDir);
 		Engine.Output = output;
+		UnityEngine.Random.seed = 1;
 		if (script == null) SceneBuilder.Build();
 		else SceneBuilder.BuildSingle(script);
 	}

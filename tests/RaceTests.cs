@@ -25,10 +25,10 @@ public class RaceTests
 		for (float t = 0; t < seconds && !car.raceFinished; t += 0.1f)
 		{
 			Vector3 local = car.transform.InverseTransformPoint(target.transform.position);
-			if (local.z < 3) target = target.nextWaypoint;
+			if (local.z < 3 || local.magnitude < 10) target = target.nextWaypoint;
 			float angle = Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg;
 			printed += g.Do("hold Horizontal " + Mathf.Clamp(angle / 25, -1, 1).ToString(CultureInfo.InvariantCulture),
-				"hold Vertical " + (car.speed > 14 ? "-1" : "1"), "wait 0.1");
+				"hold Vertical " + (car.speed > 13 ? "-1" : "1"), "wait 0.1");
 		}
 		return printed + g.Do("release Horizontal", "release Vertical");
 	}

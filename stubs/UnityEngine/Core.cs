@@ -10,11 +10,18 @@ namespace UnityEngine
 
 	public partial class Object
 	{
-		public string name = string.Empty;
+		string objectName = string.Empty;
 		internal bool destroyed;
 		internal bool isAsset;
 		static int nextId;
-		readonly int id = ++nextId;
+		int id = ++nextId;
+
+		// A component's name is its game object's name.
+		public string name
+		{
+			get { Component c = this as Component; return c != null && c.go != null ? c.go.name : objectName; }
+			set { Component c = this as Component; if (c != null && c.go != null) c.go.name = value; else objectName = value; }
+		}
 
 		public int GetInstanceID() { return id; }
 		public override string ToString() { return name; }
@@ -30,7 +37,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return o != null; }
 
-		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
+		internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj != null) Engine.QueueDestroy(obj, Time.time + t); }

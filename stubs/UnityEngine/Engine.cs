@@ -278,6 +278,7 @@ namespace UnityEngine
 			List<MonoBehaviour> fresh = new List<MonoBehaviour>();
 			foreach (Object o in map.Values) if (o is MonoBehaviour m) fresh.Add(m);
 			foreach (MonoBehaviour m in fresh) Added(m);
+			foreach (Object o in map.Values) if (o is AudioSource a && a.playOnAwake && a.enabled && a.go.IsLive) a.Play();
 			return map[original];
 		}
 
