@@ -69,10 +69,10 @@ namespace UnityEngine
 			foreach (GUI.Control c in GUI.lastPass)
 				s.AppendLine(string.Format(Inv, "{0} \"{1}\" ({2}, {3}, {4}, {5}) alpha {6:0.00}", c.kind, c.text.Replace("\n", "\\n"), c.rect.x, c.rect.y, c.rect.width, c.rect.height, c.alpha));
 			foreach (GUIText t in Engine.Live<GUIText>())
-				if (t.enabled && t.text.Length > 0)
+				if (t.enabled && t.text.Length > 0 && (t.material == null || t.material.color.a > 0))
 					s.AppendLine(string.Format(Inv, "hud text \"{0}\" alpha {1:0.00}", t.text.Replace("\n", "\\n"), t.material == null ? 1 : t.material.color.a));
 			foreach (GUITexture t in Engine.Live<GUITexture>())
-				if (t.enabled) s.AppendLine(string.Format(Inv, "hud texture {0} alpha {1:0.00}", t.texture == null ? "(none)" : t.texture.name, t.color.a));
+				if (t.enabled && t.color.a > 0) s.AppendLine(string.Format(Inv, "hud texture {0} alpha {1:0.00}", t.texture == null ? "(none)" : t.texture.name, t.color.a));
 			string banner = iAd4Unity.Describe();
 			if (banner != null) s.AppendLine(banner);
 			return s.ToString();
