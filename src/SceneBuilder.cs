@@ -116,6 +116,7 @@ public static partial class SceneBuilder
 		GameObject arrowChild = Visual("Direction Arrow", null);
 		arrowChild.renderer.material = camManager.arrowMaterial;
 		arrowChild.transform.parent = arrow.transform;
+		arrowChild.transform.localPosition = Vector3.zero;
 		((DirectionArrow)arrowChild.AddComponent(typeof(DirectionArrow))).parentArrowTransform = arrow.transform;
 
 		GameObject[] rankingNumbers = new GameObject[3];
@@ -155,7 +156,6 @@ public static partial class SceneBuilder
 		// Menus
 		GameObject light = new GameObject("Demo Car Light", typeof(Light));
 		GameObject holder = new GameObject("Demo Car Holder", typeof(MoveDemoCar));
-		holder.transform.position = new Vector3(0, 0, 0);
 		GameObject rotator = new GameObject("Demo Car Rotator", typeof(RotateDemoCar));
 		rotator.transform.parent = holder.transform;
 		GameObject plane = Visual("Menu Background Plane", null);

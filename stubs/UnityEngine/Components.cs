@@ -28,7 +28,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60;
 		public static Camera main
 		{
 			get
@@ -39,14 +38,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class Light : Behaviour
-	{
-		public float intensity = 1;
-	}
+	public class Light : Behaviour { }
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit = true;
 		public float minEmission, maxEmission, minEnergy, maxEnergy;
 	}
 
@@ -87,7 +82,6 @@ namespace UnityEngine
 
 		// isPlaying stays true for the clip's length in game time (a looping clip until Stop).
 		public bool isPlaying { get { return clip != null && startTime >= 0 && (loop || Time.time - startTime < clip.length); } }
-		public float time { get { return isPlaying ? Time.time - startTime : 0; } }
 
 		public void Play()
 		{
@@ -96,6 +90,5 @@ namespace UnityEngine
 			Engine.Print(kind + ": " + clip.name);
 		}
 		public void Stop() { startTime = -1; }
-		public void PlayOneShot(AudioClip c) { if (c != null) Engine.Print(kind + ": " + c.name); }
 	}
 }

@@ -259,7 +259,6 @@ namespace UnityEngine
 			invocations.Add(new Invocation { owner = owner, name = name, time = Time.time + delay });
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner) { invocations.RemoveAll(i => i.owner == (object)owner); }
 
 		// Instantiate: clones the tree, fields copied, references into the tree pointing at the clone.
 

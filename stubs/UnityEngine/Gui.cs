@@ -11,11 +11,9 @@ namespace UnityEngine
 	{
 		public string text = string.Empty;
 		public string tooltip = string.Empty;
-		public Texture image;
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-		public GUIContent(Texture image) { this.image = image; }
 	}
 
 	public class GUIStyle
@@ -60,15 +58,12 @@ namespace UnityEngine
 		public static GUISkin skin;
 		public static Color color = Color.white;
 		public static bool enabled = true;
-		public static int depth;
 		public static string tooltip = string.Empty;
 
 		internal static void Reset() { pass.Clear(); lastPass.Clear(); mouse = new Vector2(-1, -1); clickText = null; slideIndex = 0; }
 
 		internal static void QueueClick(string text, int index) { clickText = text; clickIndex = index; clickSeen = 0; clickDone = false; }
 		internal static void QueueSlide(int index, float value) { slideIndex = index; slideValue = value; slideSeen = 0; slideDone = false; }
-		internal static bool ClickPending { get { return clickText != null; } }
-		internal static bool SlidePending { get { return slideIndex > 0; } }
 		internal static bool TakeClickResult() { bool r = clickDone; clickText = null; return r; }
 		internal static bool TakeSlideResult() { bool r = slideDone; slideIndex = 0; return r; }
 
@@ -95,14 +90,8 @@ namespace UnityEngine
 
 		public static void Label(Rect position, string text) { Record("label", text, position, null); }
 		public static void Label(Rect position, string text, GUIStyle style) { Record("label", text, position, null); }
-		public static void Label(Rect position, GUIContent content) { Record("label", content.text, position, content.tooltip); }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { Record("label", content.text, position, content.tooltip); }
-		public static void Label(Rect position, Texture image) { Record("texture", image == null ? "(none)" : image.name, position, null); }
 		public static void Box(Rect position, string text) { Record("box", text, position, null); }
-		public static void Box(Rect position, string text, GUIStyle style) { Record("box", text, position, null); }
-		public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("texture", image == null ? "(none)" : image.name, position, null); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image, scaleMode); }
 
 		public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), null); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }

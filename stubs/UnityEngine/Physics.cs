@@ -67,7 +67,6 @@ namespace UnityEngine
 			return r * new Vector3(l.x / i.x, l.y / i.y, l.z / i.z);
 		}
 
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
 		public void AddForce(Vector3 f, ForceMode mode)
 		{
 			switch (mode)
@@ -78,9 +77,6 @@ namespace UnityEngine
 				default: velocity += f; break;
 			}
 		}
-		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f), ForceMode.Force); }
-		public void AddRelativeForce(Vector3 f, ForceMode mode) { AddForce(transform.TransformDirection(f), mode); }
-		public void AddTorque(Vector3 t) { AddTorque(t, ForceMode.Force); }
 		public void AddTorque(Vector3 t, ForceMode mode)
 		{
 			switch (mode)
@@ -92,7 +88,6 @@ namespace UnityEngine
 			}
 		}
 		public void AddRelativeTorque(Vector3 t) { AddTorque(transform.TransformDirection(t), ForceMode.Force); }
-		public void AddRelativeTorque(Vector3 t, ForceMode mode) { AddTorque(transform.TransformDirection(t), mode); }
 		public void AddForceAtPosition(Vector3 f, Vector3 position) { AddForceAtPosition(f, position, ForceMode.Force); }
 		public void AddForceAtPosition(Vector3 f, Vector3 position, ForceMode mode)
 		{
@@ -133,8 +128,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -152,7 +145,6 @@ namespace UnityEngine
 		public GameObject gameObject;
 		public Collider collider;
 		public Rigidbody rigidbody;
-		public Transform transform { get { return gameObject != null ? gameObject.transform : null; } }
 	}
 
 	public static class Physics
@@ -240,7 +232,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask)
 		{
@@ -249,20 +240,6 @@ namespace UnityEngine
 			foreach (Box b in Boxes(false))
 				if (Usable(b, layerMask) && RayBox(b, origin, d, distance, out RaycastHit h)) list.Add(h);
 			return list.ToArray();
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, out RaycastHit h, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Raycast(origin, direction, out RaycastHit h, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Raycast(origin, direction, out RaycastHit h, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
-		{
-			hitInfo = new RaycastHit();
-			bool found = false;
-			foreach (RaycastHit h in RaycastAll(origin, direction, distance, layerMask))
-				if (!found || h.distance < hitInfo.distance) { hitInfo = h; found = true; }
-			return found;
 		}
 
 		// Separating-axis test of two oriented boxes. n points from b to a; depth is the least penetration (may be below 0 within margin).

@@ -52,8 +52,6 @@ namespace UnityEngine
 		public static bool GetButtonDown(string name) { return down.Contains(name); }
 		public static bool GetButtonUp(string name) { return up.Contains(name); }
 		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && down.Contains("Fire1"); }
-		public static Vector3 mousePosition { get { return new Vector3(GUI.mouse.x, Screen.height - GUI.mouse.y, 0); } }
 	}
 
 	public static class Application
@@ -66,7 +64,6 @@ namespace UnityEngine
 		public static string absoluteURL { get { return url; } }
 		public static string dataPath { get { return dataFolder; } }
 		public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
-		public static bool isPlaying { get { return true; } }
 
 		// Writes the screen as the `screen` command prints it.
 		public static void CaptureScreenshot(string filename) { File.WriteAllText(filename, Headless.Describe()); }
@@ -127,15 +124,10 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, "i" + value); }
-		public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, "s" + value); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out string v) && v[0] == 'i' ? int.Parse(v.Substring(1)) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out string v) && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
 		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) && v[0] == 's' ? v.Substring(1) : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
-		public static void Save() { }
 	}
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 		// A file that is found takes this long to arrive, so the game's loading screens can be seen.
 		internal const float DownloadSeconds = 5;
 		public bool isDone { get { return error != null || Time.realtimeSinceStartup >= readyAt; } }
-		public float progress { get { return 1; } }
 		public string text { get { return bytes == null ? string.Empty : System.Text.Encoding.UTF8.GetString(bytes); } }
 		public AssetBundle assetBundle
 		{
@@ -51,7 +50,6 @@ namespace UnityEngine
 
 		public Object mainAsset { get { return assets.Count > 0 ? assets[0] : null; } }
 
-		public Object Load(string name) { return Load(name, typeof(Object)); }
 		public Object Load(string name, Type type)
 		{
 			foreach (Object o in assets) if (o.name == name && type.IsInstanceOfType(o)) return o;
@@ -59,7 +57,6 @@ namespace UnityEngine
 		}
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type) }; }
 		public Object[] LoadAll(Type type) { return assets.FindAll(o => type.IsInstanceOfType(o)).ToArray(); }
-		public void Unload(bool unloadAllLoadedObjects) { }
 
 		internal static AssetBundle Parse(string json)
 		{

@@ -24,7 +24,6 @@ namespace UnityScript.Lang
 		public int Count { get { return items.Count; } }
 		public object this[int index] { get { return items[index]; } set { items[index] = value; } }
 		public void Add(object value) { items.Add(value); }
-		public int Push(object value) { items.Add(value); return items.Count; }
 		public void Remove(object value) { items.RemoveAll(o => Equals(o, value)); }
 		public void Clear() { items.Clear(); }
 		public System.Array ToBuiltin(Type type)
