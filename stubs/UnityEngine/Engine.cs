@@ -259,7 +259,6 @@ namespace UnityEngine
 			invocations.Add(new Invocation { owner = owner, name = name, time = Time.time + delay });
 		}
 
-
 		// Instantiate: clones the tree, fields copied, references into the tree pointing at the clone.
 
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
