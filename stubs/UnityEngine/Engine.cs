@@ -75,9 +75,8 @@ namespace UnityEngine
 
 		internal static IEnumerable<T> Live<T>() where T : Component
 		{
-			foreach (GameObject g in objects.ToArray())
-				if (g.IsLive)
-					foreach (Component c in g.components.ToArray()) if (c is T t && !c.destroyed) yield return t;
+			foreach (GameObject g in LiveObjects())
+				foreach (Component c in g.components.ToArray()) if (c is T t && !c.destroyed) yield return t;
 		}
 
 		internal static Type FindType(string name)
@@ -273,9 +272,7 @@ namespace UnityEngine
 			t.lr = rotation ?? source.transform.rotation;
 			t.ls = source.transform.lossyScale;
 			foreach (Object o in map.Values) if (o is Component c && !(c is Transform)) Remap(c, map);
-			List<MonoBehaviour> fresh = new List<MonoBehaviour>();
-			foreach (Object o in map.Values) if (o is MonoBehaviour m) fresh.Add(m);
-			foreach (MonoBehaviour m in fresh) Added(m);
+			foreach (Object o in map.Values) if (o is MonoBehaviour m) Added(m);
 			foreach (Object o in map.Values) if (o is AudioSource a && a.playOnAwake && a.enabled && a.go.IsLive) a.Play();
 			return map[original];
 		}
