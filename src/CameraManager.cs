@@ -7,7 +7,7 @@ public class CameraManager : MonoBehaviour {
 
 	public SmoothFollow smoothFollow;
 	public Car carTargetScript;
-	// Parent arrow pointing at the player's next checkpoint; DirectionArrow on its child copies it.
+	// Parent arrow pointing at the player's next checkpoint; DirectionArrow on the arrow beside it copies it.
 	public Transform directionArrow;
 	public Material arrowMaterial;
 	public float arrowFadeSpeed = 1;

@@ -11,7 +11,11 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-		if (args.Length == 1) SceneBuilder.BuildSingle(args[0]);
+		if (args.Length == 1)
+		{
+			try { SceneBuilder.BuildSingle(args[0]); }
+			catch (ArgumentException e) { Console.Error.WriteLine(e.Message); Environment.Exit(1); }
+		}
 		else SceneBuilder.Build();
 		Headless.Run(Console.In);
 	}

@@ -113,11 +113,11 @@ public static partial class SceneBuilder
 		arrow.transform.localPosition = new Vector3(0, 1.2f, 3);
 		camManager.directionArrow = arrow.transform;
 		camManager.arrowMaterial = arrow.renderer.material;
-		GameObject arrowChild = Visual("Direction Arrow", null);
-		arrowChild.renderer.material = camManager.arrowMaterial;
-		arrowChild.transform.parent = arrow.transform;
-		arrowChild.transform.localPosition = Vector3.zero;
-		((DirectionArrow)arrowChild.AddComponent(typeof(DirectionArrow))).parentArrowTransform = arrow.transform;
+		GameObject shownArrow = Visual("Direction Arrow", null);
+		shownArrow.renderer.material = camManager.arrowMaterial;
+		shownArrow.transform.parent = cam.transform;
+		shownArrow.transform.localPosition = arrow.transform.localPosition;
+		((DirectionArrow)shownArrow.AddComponent(typeof(DirectionArrow))).parentArrowTransform = arrow.transform;
 
 		GameObject[] rankingNumbers = new GameObject[3];
 		for (int i = 0; i < 3; i++)

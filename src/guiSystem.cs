@@ -672,6 +672,8 @@ public class GuiSystem : MonoBehaviour {
 						} else {
 							StartCoroutine(SwitchMenuFreedriveStart());
 							MoveDemoCar.GetInstance().FlyOuterPos();
+							Destroy(currentSelectedCar);
+							currentSelectedCar = null;
 						}
 						
 					}

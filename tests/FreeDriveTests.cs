@@ -26,7 +26,7 @@ public class FreeDriveTests
 	}
 
 	[Fact]
-	public void FreeDriveCountsAirtimeAndCrashCashAndAbortCreditsIt()
+	public void FreeDriveCountsAirtimeAndItsPauseMenuAndAbortActOnThePlayersCar()
 	{
 		using (GameRun g = new GameRun())
 		{
@@ -34,21 +34,19 @@ public class FreeDriveTests
 			PlayerPrefs.SetInt("FREEDRIVE_UNLOCKED", 1);
 			g.Do("click \"Free Driving\"", "wait 1.5", "click \"Race!\"", "wait 3");
 			GameManager gm = GameManager.GetInstance();
-			Assert.Equal(1, gm.activeCars.Count);
+			Assert.Single(GameObject.FindGameObjectsWithTag("Car"));
 			Assert.NotNull(GameObject.FindWithTag("Ramp 1"));
 			Assert.Empty(GameObject.FindGameObjectsWithTag("Waypoint"));
 			string air = g.Do("hold Vertical 1", "wait 8", "release Vertical", "wait 3");
 			Assert.Contains("sec. Airtime!", air + g.Do("screen"));
-			Car car = gm.playerCarScript;
-			GameObject parked = GameObject.Find("Demo Car Rotator").transform.GetChild(0).gameObject;
-			car.transform.position = new Vector3(parked.transform.position.x, car.transform.position.y, parked.transform.position.z - 8);
-			car.transform.rotation = Quaternion.identity;
-			car.rigidbody.velocity = new Vector3(0, 0, 8);
-			car.rigidbody.angularVelocity = Vector3.zero;
-			Assert.Contains("Crash Cash!", g.Do("wait 2", "screen"));
 			int earned = HUDCashManager.GetInstance().GetCash();
 			Assert.True(earned > 0);
-			Assert.Contains("box \"\"", g.Do("press Escape", "screen"));
+			Car car = gm.playerCarScript;
+			float energy = car.dustEmitter[0].minEnergy;
+			string paused = g.Do("press Escape", "click \">\"", "screen");
+			Assert.Contains("box \"\"", paused);
+			Assert.DoesNotContain("error:", paused);
+			Assert.True(car.dustEmitter[0].minEnergy > energy);
 			Assert.Equal(RaceStatus.PAUSED, gm.raceStatus);
 			string end = g.Do("click \"Abort Game\"", "wait 1", "screen");
 			Assert.Contains("Total Freedrive Cash: " + Globals.FormatPrice(earned), end);
@@ -106,7 +104,9 @@ public class FreeDriveTests
 			Assert.True(Vector3.Dot(chase.position - target.position, target.forward) > 0);
 			g.Do("release \"Action Camera\"");
 			Transform arrow = GameObject.Find("Direction Arrow").transform;
-			Assert.Equal(arrow.parent.localRotation, arrow.localRotation);
+			Car player = GameManager.GetInstance().playerCarScript;
+			Vector3 toCheckpoint = player.destinationCheckpoint.transform.position - player.transform.position;
+			Assert.True(Vector3.Dot(arrow.forward, new Vector3(toCheckpoint.x, 0, toCheckpoint.z).normalized) > 0.999f);
 			Quaternion crane = GameObject.Find("Crane").transform.rotation;
 			g.Do("wait 20");
 			Assert.NotEqual(crane, GameObject.Find("Crane").transform.rotation);

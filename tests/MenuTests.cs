@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -195,6 +196,21 @@ public class MenuTests
 	{
 		using (GameRun g = new GameRun(script))
 			Assert.Contains(banner, g.Do("wait 0.1", "screen"));
+	}
+
+	[Fact]
+	public void StartGivenNoSuchScriptSaysSoAndFails()
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardError = true, RedirectStandardInput = true };
+		start.ArgumentList.Add(typeof(Program).Assembly.Location);
+		start.ArgumentList.Add("NoSuchScript");
+		using (Process p = Process.Start(start))
+		{
+			string error = p.StandardError.ReadToEnd();
+			p.WaitForExit();
+			Assert.Equal(1, p.ExitCode);
+			Assert.Equal("no script NoSuchScript", error.Trim());
+		}
 	}
 
 	[Fact]
