@@ -155,10 +155,11 @@ public class GameManager : MonoBehaviour
 
             Vector3 myForward = playerCar.transform.TransformDirection(Vector3.forward);
 			// A negative dot product means the motion points behind the car; in that case the last
-			// good direction is kept as it was.
+			// good direction is used instead.
 			if (Vector3.Dot(myForward, cameraTargetDirection) < 0)
 			{
 				//this is when the player would drive backwards (not allowed and produce ugly construction)
+				cameraTargetDirection = cameraTargetDirectionPreviousAndGood;
 			}
 			else
 			//follow camera
@@ -1096,8 +1097,8 @@ public class GameManager : MonoBehaviour
 
         int safetyCounter = 0;
 
-        // Failed downloads are retried until 200 have failed; after the break the code below still
-        // uses download.
+        // Failed downloads are retried until 200 have failed; then the failure screen is shown and
+        // the level is not loaded.
         while (!downloadSuccessful)
         {
             Debug.LogWarning("Level download try #" + safetyCounter);
@@ -1108,7 +1109,7 @@ public class GameManager : MonoBehaviour
 				string pathPrefix = Application.dataPath + "/";
 				download = new WWW(pathPrefix + url);
             }
-            else if (Application.platform == RuntimePlatform.OSXEditor)
+            else
             {
                 download = new WWW("file://" + Application.dataPath + "/../" + url);
             }
@@ -1130,7 +1131,7 @@ public class GameManager : MonoBehaviour
             {
                 Debug.LogError("Safety break for downloading level!");
                 GuiSystem.GetInstance().StartCoroutine(GuiSystem.GetInstance().SwitchMenu(MenuState.LEVEL_DOWNLOAD_FAILURE));
-                break;
+                yield break;
             }
         }
 
@@ -1190,7 +1191,7 @@ public class GameManager : MonoBehaviour
 			string pathPrefix = Application.dataPath + "/";
 			download = new WWW(pathPrefix + url);
 		}
-		else if (Application.platform == RuntimePlatform.OSXEditor)
+		else
 		{
 			download = new WWW("file://" + Application.dataPath + "/../" + url);
 		}

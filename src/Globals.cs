@@ -61,7 +61,7 @@ public class Globals : MonoBehaviour {
 		
 		// A comma goes in before every third digit from the right, never at the front: 1234567
 		// gives "$1,234,567".
-		for(int k = priceS.Length; k > 0; k--) {
+		for(int k = priceS.Length; k > (price < 0 ? 1 : 0); k--) {
 			if(x == 3) {
 				priceS = priceS.Insert(k, ",");
 				x = 0;

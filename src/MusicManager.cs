@@ -45,23 +45,21 @@ public class MusicManager : MonoBehaviour
         {
             if (url.IndexOf("file://") == 0 || url.IndexOf("http://") == 0)
             {
-                download = new WWW(pathPrefix + url);
+                download = new WWW(url);
             }
 
-            // On the web player pathPrefix is replaced by the data path, so the bundle is fetched
-            // next to the player and this download replaces any started above.
-            if (Application.platform == RuntimePlatform.OSXWebPlayer || Application.platform == RuntimePlatform.WindowsWebPlayer)
+            // On the web player pathPrefix is replaced by the data path, so a relative url is
+            // fetched next to the player; elsewhere it is read beside the data folder.
+            else if (Application.platform == RuntimePlatform.OSXWebPlayer || Application.platform == RuntimePlatform.WindowsWebPlayer)
             {
                 pathPrefix = Application.dataPath + "/";
                 download = new WWW(pathPrefix + url);
             }
-            else if (Application.platform == RuntimePlatform.OSXEditor)
+            else
             {
                 download = new WWW("file://" + Application.dataPath + "/../" + url);
             }
 
-            // If no branch above created a request, download is null or left over from an earlier
-            // call, and reading its assetBundle then fails.
             yield return download;
 
             string[] assetsToLoad = { "fields_of_metal_full", "meat_burglar_full", "stinkbug_full" };

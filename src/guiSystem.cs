@@ -181,6 +181,7 @@ public class GuiSystem : MonoBehaviour {
 			
 			if (IsMouseEscapeOrSpacePressed()) {
 				StopAllCoroutines();
+				currentlySwitchingMenues = false;
 				menuBGTexture.enabled = true;
 				// Clicking during the splash cancels every coroutine on this object, including the
 				// splash timer, and goes straight on.
@@ -210,6 +211,7 @@ public class GuiSystem : MonoBehaviour {
 					} else {
 						SoundManager.GetInstance().PlaySound(8);
 						StopAllCoroutines();
+						currentlySwitchingMenues = false;
 						ShowMainMenuDemoCar();
 						StartCoroutine(SwitchMenu(MenuState.MAIN));
 					}

@@ -25,6 +25,27 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void BundlesLoadOnAStandaloneBuildAndMusicFromAnAbsoluteAddress()
+	{
+		using (GameRun g = new GameRun())
+		{
+			Application.platformValue = RuntimePlatform.WindowsPlayer;
+			string s = g.Do("wait 12");
+			Assert.DoesNotContain("error:", s);
+			Assert.True(GameManager.GetInstance().mainLevelLoaded);
+			Assert.True(GameManager.GetInstance().carTexturesLoaded);
+			Assert.NotNull(MusicManager.GetInstance().downloadedClips[3]);
+		}
+		using (GameRun g = new GameRun())
+		{
+			g.Do("wait 0.1");
+			MusicManager.GetInstance().url = "file://" + Path.Combine(SceneBuilder.DataFolder, "4x4OffroadMusic.unity3d");
+			Assert.DoesNotContain("Couldnt load resource", g.Do("wait 12"));
+			Assert.NotNull(MusicManager.GetInstance().downloadedClips[3]);
+		}
+	}
+
+	[Fact]
 	public void CarSelectionSaysLoadingLevelUntilTheLevelIsIn()
 	{
 		using (GameRun g = new GameRun())
@@ -123,7 +144,8 @@ public class MenuTests
 			g.Do("press Fire1", "wait 14");
 			Assert.False(GuiSystem.GetInstance().creditsIsTyping);
 			Assert.Contains("Have a nice day!", g.Do("screen"));
-			Assert.Contains("button \"Cup Races\"", g.Do("press Fire1", "wait 1.5", "screen"));
+			// A second click while the page fades back to the main menu still gets there.
+			Assert.Contains("button \"Cup Races\"", g.Do("press Fire1", "wait 0.1", "press Fire1", "wait 1.5", "screen"));
 		}
 	}
 
