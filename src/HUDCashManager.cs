@@ -75,20 +75,12 @@ public class HUDCashManager : MonoBehaviour
         fadingFrontMaterial = frontMaterial;
         fadingShadowMaterial = shadowMaterial;
         updateDisplay = false;
-        float a = (float)0;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float w;
-        c.a = w = a;
-        Color x;
-        fadingShadowMaterial.color = x = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float y;
-        t.a = y = p;
-        Color z;
-        fadingFrontMaterial.color = z = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 0;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 0;
+        fadingFrontMaterial.color = frontColor;
     }
 
     /// <summary>
@@ -102,37 +94,22 @@ public class HUDCashManager : MonoBehaviour
         updateDisplay = true;
         // Delays the first text refresh by one interval after the fade starts.
         nextUpdate = Time.time + nextUpdateInterval;
-        float @is;
-        Color on;
-        float @or;
-        Color rn;
-        float rp;
-        Color rq;
-        float rr;
-        Color rs;
         // Each frame the front alpha rises by deltaTime * fadeSpeed, and the shadow copies the
         // front value. At fadeSpeed 1 the fade takes about one second.
         while (fadingFrontMaterial.color.a < 1f)
         {
-            float a = @is = fadingFrontMaterial.color.a + Time.deltaTime * fadeSpeed;
-            Color c = on = fadingFrontMaterial.color;
-            c.a = @or = a;
-            fadingFrontMaterial.color = rn = c;
-            float p = rp = fadingFrontMaterial.color.a;
-            Color t = rq = fadingShadowMaterial.color;
-            t.a = rr = p;
-            fadingShadowMaterial.color = rs = t;
+            Color frontColor = fadingFrontMaterial.color;
+            frontColor.a = fadingFrontMaterial.color.a + Time.deltaTime * fadeSpeed;
+            fadingFrontMaterial.color = frontColor;
+            Color shadowColor = fadingShadowMaterial.color;
+            shadowColor.a = fadingFrontMaterial.color.a;
+            fadingShadowMaterial.color = shadowColor;
             yield return null;
         }
         // The last step can overshoot 1, so the front alpha is pinned to exactly 1.
-        float ru;
-        float w = ru = 1f;
-        Color rv;
-        Color x = rv = fadingFrontMaterial.color;
-        float rw;
-        x.a = rw = w;
-        Color rx;
-        fadingFrontMaterial.color = rx = x;
+        Color endColor = fadingFrontMaterial.color;
+        endColor.a = 1f;
+        fadingFrontMaterial.color = endColor;
     }
 
     /// <summary>
@@ -141,34 +118,19 @@ public class HUDCashManager : MonoBehaviour
     public virtual IEnumerator FadeOut()
     {
         nextUpdate = Time.time + nextUpdateInterval;
-        float z;
-        Color @as;
-        float by;
-        Color @do;
-        float @in;
-        Color @is;
-        float on;
-        Color @or;
         while (fadingFrontMaterial.color.a > 0)
         {
-            float a = z = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
-            Color c = @as = fadingFrontMaterial.color;
-            c.a = by = a;
-            fadingFrontMaterial.color = @do = c;
-            float p = @in = fadingFrontMaterial.color.a;
-            Color t = @is = fadingShadowMaterial.color;
-            t.a = on = p;
-            fadingShadowMaterial.color = @or = t;
+            Color frontColor = fadingFrontMaterial.color;
+            frontColor.a = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
+            fadingFrontMaterial.color = frontColor;
+            Color shadowColor = fadingShadowMaterial.color;
+            shadowColor.a = fadingFrontMaterial.color.a;
+            fadingShadowMaterial.color = shadowColor;
             yield return null;
         }
-        float ro;
-        float w = ro = (float)0;
-        Color rp;
-        Color x = rp = fadingFrontMaterial.color;
-        float rq;
-        x.a = rq = w;
-        Color rr;
-        fadingFrontMaterial.color = rr = x;
+        Color endColor = fadingFrontMaterial.color;
+        endColor.a = 0;
+        fadingFrontMaterial.color = endColor;
         // Cleared only at the end, so the shown total stays current during the fade.
         updateDisplay = false;
     }
@@ -318,20 +280,12 @@ public class HUDCashManager : MonoBehaviour
     /// </summary>
     public virtual void OnApplicationQuit()
     {
-        float a = (float)0;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float w;
-        c.a = w = a;
-        Color x;
-        fadingShadowMaterial.color = x = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float y;
-        t.a = y = p;
-        Color z;
-        fadingFrontMaterial.color = z = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 0;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 0;
+        fadingFrontMaterial.color = frontColor;
         instance = null;
     }
 

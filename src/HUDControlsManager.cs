@@ -30,37 +30,22 @@ public class HUDControlsManager : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
         guiTexture.enabled = true;
-        float y;
-        float a = y = (float)0;
-        Color z;
-        Color c = z = guiTexture.color;
-        float @as;
-        c.a = @as = a;
-        Color by;
-        guiTexture.color = by = c;
-        float @if;
-        Color @in;
-        float @is;
-        Color on;
+        Color startColor = guiTexture.color;
+        startColor.a = 0;
+        guiTexture.color = startColor;
         // Alpha rises by deltaTime * fadeSpeed each frame. Reaching 0.5 takes about half a second
         // at speed 1.
         while (guiTexture.color.a < destAlpha)
         {
-            float p = @if = guiTexture.color.a + Time.deltaTime * fadeSpeed;
-            Color t = @in = guiTexture.color;
-            t.a = @is = p;
-            guiTexture.color = on = t;
+            Color fadeColor = guiTexture.color;
+            fadeColor.a = guiTexture.color.a + Time.deltaTime * fadeSpeed;
+            guiTexture.color = fadeColor;
             yield return null;
         }
         // Snaps to exactly destAlpha, since the last step may overshoot it.
-        float rn;
-        float w = rn = destAlpha;
-        Color ro;
-        Color x = ro = guiTexture.color;
-        float rp;
-        x.a = rp = w;
-        Color rq;
-        guiTexture.color = rq = x;
+        Color endColor = guiTexture.color;
+        endColor.a = destAlpha;
+        guiTexture.color = endColor;
     }
 
     /// <summary>
@@ -68,34 +53,19 @@ public class HUDControlsManager : MonoBehaviour
     /// </summary>
     public virtual IEnumerator FadeOut()
     {
-        float y;
-        float a = y = destAlpha;
-        Color z;
-        Color c = z = guiTexture.color;
-        float @as;
-        c.a = @as = a;
-        Color by;
-        guiTexture.color = by = c;
-        float @if;
-        Color @in;
-        float @is;
-        Color on;
+        Color startColor = guiTexture.color;
+        startColor.a = destAlpha;
+        guiTexture.color = startColor;
         while (guiTexture.color.a > 0)
         {
-            float p = @if = guiTexture.color.a - Time.deltaTime * fadeSpeed;
-            Color t = @in = guiTexture.color;
-            t.a = @is = p;
-            guiTexture.color = on = t;
+            Color fadeColor = guiTexture.color;
+            fadeColor.a = guiTexture.color.a - Time.deltaTime * fadeSpeed;
+            guiTexture.color = fadeColor;
             yield return null;
         }
-        int rn;
-        int w = rn = 0;
-        Color ro;
-        Color x = ro = guiTexture.color;
-        float rp;
-        x.a = rp = w;
-        Color rq;
-        guiTexture.color = rq = x;
+        Color endColor = guiTexture.color;
+        endColor.a = 0;
+        guiTexture.color = endColor;
         // Disabled once transparent, so a hidden hint skips rendering.
         guiTexture.enabled = false;
     }

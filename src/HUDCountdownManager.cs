@@ -31,17 +31,16 @@ public class HUDCountdownManager : MonoBehaviour
     /// </summary>
     public virtual IEnumerator Countdown(int step)
     {
-        int a = step;
-        if (a == 3)
+        if (step == 3)
         {
             guiTexture.enabled = true;
             FadeOut(step);
         }
-        else if (a == 2)
+        else if (step == 2)
             FadeOut(step);
-        else if (a == 1)
+        else if (step == 1)
             FadeOut(step);
-        else if (a == 0)
+        else if (step == 0)
         {
             FadeOut(step);
             // After the last step, the texture stays enabled long enough to fade, then hides.
@@ -57,16 +56,11 @@ public class HUDCountdownManager : MonoBehaviour
     {
         if (!guiTexture.enabled)
             return;
-        float a;
-        Color c;
-        if (!(guiTexture.color.a <= 0))
+        if (guiTexture.color.a > 0)
         {
-            a = guiTexture.color.a - Time.deltaTime * fadeSpeed;
-            c = guiTexture.color;
-            float w;
-            c.a = w = a;
-            Color x;
-            guiTexture.color = x = c;
+            Color fadeColor = guiTexture.color;
+            fadeColor.a = guiTexture.color.a - Time.deltaTime * fadeSpeed;
+            guiTexture.color = fadeColor;
         }
     }
 
@@ -76,12 +70,9 @@ public class HUDCountdownManager : MonoBehaviour
     public virtual void FadeOut(int step)
     {
         guiTexture.texture = countdownTextures[step];
-        float a = (float)1;
-        Color c = guiTexture.color;
-        float p;
-        c.a = p = a;
-        Color t;
-        guiTexture.color = t = c;
+        Color stepColor = guiTexture.color;
+        stepColor.a = 1;
+        guiTexture.color = stepColor;
     }
 
     public static HUDCountdownManager GetInstance()

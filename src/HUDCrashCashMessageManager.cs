@@ -41,20 +41,12 @@ public class HUDCrashCashMessageManager : MonoBehaviour
         fadingShadowMaterial = shadowMaterial;
         // Lets Update start fading right away, which is harmless since alpha starts at 0.
         fadeOutTime = Time.time;
-        float a = (float)0;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float w;
-        c.a = w = a;
-        Color x;
-        fadingShadowMaterial.color = x = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float y;
-        t.a = y = p;
-        Color z;
-        fadingFrontMaterial.color = z = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 0;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 0;
+        fadingFrontMaterial.color = frontColor;
     }
 
     public virtual void FadeOut()
@@ -69,48 +61,32 @@ public class HUDCrashCashMessageManager : MonoBehaviour
     /// </summary>
     public virtual void AddCrashCash(int amount)
     {
-        if (!(Time.time <= nextClearTime))
+        if (Time.time > nextClearTime)
             currentAmount = 0;
         currentAmount = checked(currentAmount + amount);
         frontText.text = shadowText.text = RuntimeServices.op_Addition(Globals.FormatPrice(currentAmount), " Crash Cash!");
         nextClearTime = Time.time + 2f;
         // Shows at full alpha for displayTime seconds before fading.
         fadeOutTime = Time.time + displayTime;
-        float a = 1f;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float x;
-        c.a = x = a;
-        Color y;
-        fadingShadowMaterial.color = y = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float z;
-        t.a = z = p;
-        Color @as;
-        fadingFrontMaterial.color = @as = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 1f;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 1f;
+        fadingFrontMaterial.color = frontColor;
     }
 
     public virtual void Update()
     {
         // Past fadeOutTime, the front and shadow fade independently at the same rate.
-        if (!(Time.time <= fadeOutTime))
+        if (Time.time > fadeOutTime)
         {
-            float a = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
-            Color c = fadingFrontMaterial.color;
-            float p;
-            Color t;
-            float x;
-            c.a = x = a;
-            Color y;
-            fadingFrontMaterial.color = y = c;
-            p = fadingShadowMaterial.color.a - Time.deltaTime * fadeSpeed;
-            t = fadingShadowMaterial.color;
-            float @as;
-            t.a = @as = p;
-            Color by;
-            fadingShadowMaterial.color = by = t;
+            Color frontColor = fadingFrontMaterial.color;
+            frontColor.a = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
+            fadingFrontMaterial.color = frontColor;
+            Color shadowColor = fadingShadowMaterial.color;
+            shadowColor.a = fadingShadowMaterial.color.a - Time.deltaTime * fadeSpeed;
+            fadingShadowMaterial.color = shadowColor;
         }
         // Reassigned every frame so both texts keep using the fading materials.
         frontText.material = fadingFrontMaterial;
@@ -130,20 +106,12 @@ public class HUDCrashCashMessageManager : MonoBehaviour
 
     public virtual void OnApplicationQuit()
     {
-        float a = (float)0;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float w;
-        c.a = w = a;
-        Color x;
-        fadingShadowMaterial.color = x = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float y;
-        t.a = y = p;
-        Color z;
-        fadingFrontMaterial.color = z = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 0;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 0;
+        fadingFrontMaterial.color = frontColor;
         instance = null;
     }
 

@@ -21,12 +21,10 @@ public class HUDInAirControlsManager : MonoBehaviour
     {
         guiTexture.enabled = false;
         fadeDirection = FadeDirection.OFF;
-        float a = alpha = (float)0;
-        Color c = guiTexture.color;
-        float t;
-        c.a = t = a;
-        Color w;
-        guiTexture.color = w = c;
+        alpha = 0;
+        Color hiddenColor = guiTexture.color;
+        hiddenColor.a = 0;
+        guiTexture.color = hiddenColor;
     }
 
     public virtual void FadeIn()
@@ -38,7 +36,7 @@ public class HUDInAirControlsManager : MonoBehaviour
 
     public virtual void FadeOut()
     {
-        destAlpha = (float)0;
+        destAlpha = 0;
         fadeDirection = FadeDirection.OUT;
     }
 
@@ -48,12 +46,9 @@ public class HUDInAirControlsManager : MonoBehaviour
     public virtual void TurnOff()
     {
         guiTexture.enabled = false;
-        float a = (float)0;
-        Color c = guiTexture.color;
-        float p;
-        c.a = p = a;
-        Color t;
-        guiTexture.color = t = c;
+        Color hiddenColor = guiTexture.color;
+        hiddenColor.a = 0;
+        guiTexture.color = hiddenColor;
     }
 
     /// <summary>
@@ -64,27 +59,23 @@ public class HUDInAirControlsManager : MonoBehaviour
         if (!guiTexture.enabled)
             return;
         alpha = guiTexture.color.a;
-        FadeDirection a = fadeDirection;
-        if (a == FadeDirection.IN)
+        if (fadeDirection == FadeDirection.IN)
             alpha += Time.deltaTime * fadeInSpeed;
-        else if (a == FadeDirection.OUT)
+        else if (fadeDirection == FadeDirection.OUT)
         {
             // Fading out disables the texture when alpha reaches 0. From 0.4 at 1.2 per second,
             // that takes about a third of a second.
             alpha -= Time.deltaTime * fadeOutSpeed;
-            if (!(alpha > (float)0))
+            if (alpha <= 0)
             {
                 guiTexture.enabled = false;
                 fadeDirection = FadeDirection.OFF;
             }
         }
         // Displayed alpha never exceeds 0.4, whatever destAlpha holds.
-        float c = Mathf.Clamp(alpha, (float)0, 0.4f);
-        Color p = guiTexture.color;
-        float w;
-        p.a = w = c;
-        Color x;
-        guiTexture.color = x = p;
+        Color fadeColor = guiTexture.color;
+        fadeColor.a = Mathf.Clamp(alpha, 0, 0.4f);
+        guiTexture.color = fadeColor;
     }
 
     public static HUDInAirControlsManager GetInstance()

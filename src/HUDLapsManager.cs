@@ -34,20 +34,12 @@ public class HUDLapsManager : MonoBehaviour
         fadingFrontMaterial = frontMaterial;
         fadingShadowMaterial = shadowMaterial;
         updateDisplay = false;
-        float a = (float)0;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float w;
-        c.a = w = a;
-        Color x;
-        fadingShadowMaterial.color = x = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float y;
-        t.a = y = p;
-        Color z;
-        fadingFrontMaterial.color = z = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 0;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 0;
+        fadingFrontMaterial.color = frontColor;
     }
 
     /// <summary>
@@ -57,37 +49,22 @@ public class HUDLapsManager : MonoBehaviour
     {
         updateDisplay = true;
         nextUpdate = Time.time + nextUpdateInterval;
-        float z;
-        Color @as;
-        float by;
-        Color @do;
-        float @in;
-        Color @is;
-        float on;
-        Color @or;
         // The front alpha rises each frame, and the shadow copies it. At fadeSpeed 1 it takes
         // about a second.
         while (fadingFrontMaterial.color.a < 1f)
         {
-            float a = z = fadingFrontMaterial.color.a + Time.deltaTime * fadeSpeed;
-            Color c = @as = fadingFrontMaterial.color;
-            c.a = by = a;
-            fadingFrontMaterial.color = @do = c;
-            float p = @in = fadingFrontMaterial.color.a;
-            Color t = @is = fadingShadowMaterial.color;
-            t.a = on = p;
-            fadingShadowMaterial.color = @or = t;
+            Color frontColor = fadingFrontMaterial.color;
+            frontColor.a = fadingFrontMaterial.color.a + Time.deltaTime * fadeSpeed;
+            fadingFrontMaterial.color = frontColor;
+            Color shadowColor = fadingShadowMaterial.color;
+            shadowColor.a = fadingFrontMaterial.color.a;
+            fadingShadowMaterial.color = shadowColor;
             yield return null;
         }
         // Pins the front alpha to exactly 1 after a possible overshoot.
-        float ro;
-        float w = ro = 1f;
-        Color rp;
-        Color x = rp = fadingFrontMaterial.color;
-        float rq;
-        x.a = rq = w;
-        Color rr;
-        fadingFrontMaterial.color = rr = x;
+        Color endColor = fadingFrontMaterial.color;
+        endColor.a = 1f;
+        fadingFrontMaterial.color = endColor;
     }
 
     /// <summary>
@@ -96,34 +73,19 @@ public class HUDLapsManager : MonoBehaviour
     public virtual IEnumerator FadeOut()
     {
         nextUpdate = Time.time + nextUpdateInterval;
-        float z;
-        Color @as;
-        float by;
-        Color @do;
-        float @in;
-        Color @is;
-        float on;
-        Color @or;
         while (fadingFrontMaterial.color.a > 0)
         {
-            float a = z = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
-            Color c = @as = fadingFrontMaterial.color;
-            c.a = by = a;
-            fadingFrontMaterial.color = @do = c;
-            float p = @in = fadingFrontMaterial.color.a;
-            Color t = @is = fadingShadowMaterial.color;
-            t.a = on = p;
-            fadingShadowMaterial.color = @or = t;
+            Color frontColor = fadingFrontMaterial.color;
+            frontColor.a = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
+            fadingFrontMaterial.color = frontColor;
+            Color shadowColor = fadingShadowMaterial.color;
+            shadowColor.a = fadingFrontMaterial.color.a;
+            fadingShadowMaterial.color = shadowColor;
             yield return null;
         }
-        float ro;
-        float w = ro = (float)0;
-        Color rp;
-        Color x = rp = fadingFrontMaterial.color;
-        float rq;
-        x.a = rq = w;
-        Color rr;
-        fadingFrontMaterial.color = rr = x;
+        Color endColor = fadingFrontMaterial.color;
+        endColor.a = 0;
+        fadingFrontMaterial.color = endColor;
         updateDisplay = false;
     }
 
@@ -161,20 +123,12 @@ public class HUDLapsManager : MonoBehaviour
     /// </summary>
     public virtual void OnApplicationQuit()
     {
-        float a = (float)0;
-        Color c = fadingShadowMaterial.color;
-        float p;
-        Color t;
-        float w;
-        c.a = w = a;
-        Color x;
-        fadingShadowMaterial.color = x = c;
-        p = a;
-        t = fadingFrontMaterial.color;
-        float y;
-        t.a = y = p;
-        Color z;
-        fadingFrontMaterial.color = z = t;
+        Color shadowColor = fadingShadowMaterial.color;
+        shadowColor.a = 0;
+        fadingShadowMaterial.color = shadowColor;
+        Color frontColor = fadingFrontMaterial.color;
+        frontColor.a = 0;
+        fadingFrontMaterial.color = frontColor;
         instance = null;
     }
 

@@ -66,57 +66,40 @@ public class HUDRaceOverManager : MonoBehaviour {
 		
 		// Each block copies the material colour, sets only its alpha, and writes it back. Color is
 		// a struct, so writing to .a on the property itself would not change the material.
-		float r = 0;
-		
 		Color tempColor = fadingShadowMaterial3.color;
-		fadingShadowMaterial3.color = tempColor;
-		r = tempColor.a = r;
+		tempColor.a = 0;
 		fadingShadowMaterial3.color = tempColor;
 		
 		
-		float w = r;
 		tempColor = fadingFrontMaterial3.color;
-		fadingFrontMaterial3.color = tempColor;
-		w = tempColor.a = w;
+		tempColor.a = 0;
 		fadingFrontMaterial3.color = tempColor;
 			
-		float p = w;
 		tempColor = fadingShadowMaterial2.color;
-		fadingShadowMaterial2.color = tempColor;
-		p = tempColor.a = p;
+		tempColor.a = 0;
 		fadingShadowMaterial2.color = tempColor;
 		
 		
-		float i = p;
 		tempColor = fadingFrontMaterial2.color;
-		fadingFrontMaterial2.color = tempColor;
-		i = tempColor.a = i;
+		tempColor.a = 0;
 		fadingFrontMaterial2.color = tempColor;
 				
-		float m = i;
 		tempColor = fadingShadowMaterial1.color;
-		fadingShadowMaterial1.color = tempColor;
-		m = tempColor.a = m;
+		tempColor.a = 0;
 		fadingShadowMaterial1.color = tempColor;
 		
 		
-		float j = m;
 		tempColor = fadingFrontMaterial1.color;
-		fadingFrontMaterial1.color = tempColor;
-		j = tempColor.a = j;
+		tempColor.a = 0;
 		fadingFrontMaterial1.color = tempColor;
 		
-		float n = j;
 		tempColor = fadingUnlockStatusShadowMaterial.color;
-		fadingUnlockStatusShadowMaterial.color = tempColor;
-		n = tempColor.a = n;
+		tempColor.a = 0;
 		fadingUnlockStatusShadowMaterial.color = tempColor;
 		
 		
-		float v = n;
 		tempColor = fadingUnlockStatusMaterial.color;
-		fadingUnlockStatusMaterial.color = tempColor;
-		v = tempColor.a = v;
+		tempColor.a = 0;
 		fadingUnlockStatusMaterial.color = tempColor;
 		
 		// Texts stay disabled while transparent, so the overlay is invisible and nothing renders
@@ -138,56 +121,40 @@ public class HUDRaceOverManager : MonoBehaviour {
 		while (fadingFrontMaterial1.color.a < 1) {
 			// At 60 fps with fadeSpeed 1 this adds about 0.0167 per frame, so the fade takes about
 			// 60 frames. The last step can push alpha a little above 1.
-			float z = fadingFrontMaterial1.color.a + Time.deltaTime * fadeSpeed;
 			tempColor = fadingFrontMaterial1.color;
-		    fadingFrontMaterial1.color = tempColor;
-		    z = tempColor.a = z;
+			tempColor.a = fadingFrontMaterial1.color.a + Time.deltaTime * fadeSpeed;
 			fadingFrontMaterial1.color = tempColor;
 			
-			float d = fadingFrontMaterial1.color.a;
 			tempColor = fadingShadowMaterial3.color;
-			fadingShadowMaterial3.color = tempColor;
-			d = tempColor.a = d;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingShadowMaterial3.color = tempColor;
 		
 			
-			float e = d;
 			tempColor = fadingFrontMaterial3.color;
-			fadingFrontMaterial3.color = tempColor;
-			e = tempColor.a = e;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingFrontMaterial3.color = tempColor;
 			
-			float g = e;
 			tempColor = fadingShadowMaterial2.color;
-			fadingShadowMaterial2.color = tempColor;
-			g = tempColor.a = g;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingShadowMaterial2.color = tempColor;
 			
 			
-			float h = g;
 			tempColor = fadingFrontMaterial2.color;
-			fadingFrontMaterial2.color = tempColor;
-			h = tempColor.a = h;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingFrontMaterial2.color = tempColor;
 					
-			float k = h;
 			tempColor = fadingShadowMaterial1.color;
-			fadingShadowMaterial1.color = tempColor;
-			k = tempColor.a = k;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingShadowMaterial1.color = tempColor;
 			
 			
-			float l = k;
 			tempColor = fadingUnlockStatusShadowMaterial.color;
-			fadingUnlockStatusShadowMaterial.color = tempColor;
-			l = tempColor.a = l;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingUnlockStatusShadowMaterial.color = tempColor;
 			
 			
-			float o = l;
 			tempColor = fadingUnlockStatusMaterial.color;
-			fadingUnlockStatusMaterial.color = tempColor;
-			o = tempColor.a = o;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingUnlockStatusMaterial.color = tempColor;
 			
 			// Yielding null waits one frame, so the alpha advances once per rendered frame.
@@ -195,60 +162,41 @@ public class HUDRaceOverManager : MonoBehaviour {
 		}
 		
 		
-		// Snaps every material except the headline front to exactly 1, since the loop can finish
-		// slightly above it. The headline front keeps its overshoot value, which still counts as
-		// opaque.
-		float t = 1;
-		
+		// Snaps every material to exactly 1, since the loop can finish slightly above it.
 		tempColor = fadingShadowMaterial2.color;
-		fadingShadowMaterial2.color = tempColor;
-		t = tempColor.a = t;
+		tempColor.a = 1;
 		fadingShadowMaterial2.color = tempColor;
 		
 		
-		float x = t;
 		tempColor = fadingFrontMaterial3.color;
-		fadingFrontMaterial3.color = tempColor;
-		x = tempColor.a = x;
+		tempColor.a = 1;
 		fadingFrontMaterial3.color = tempColor;
 			
-		float y = x;
 		tempColor = fadingShadowMaterial3.color;
-		fadingShadowMaterial3.color = tempColor;
-		y = tempColor.a = y;
+		tempColor.a = 1;
 		fadingShadowMaterial3.color = tempColor;
 		
 		
-		float p = y;
 		tempColor = fadingFrontMaterial2.color;
-		fadingFrontMaterial2.color = tempColor;
-		p = tempColor.a = p;
+		tempColor.a = 1;
 		fadingFrontMaterial2.color = tempColor;
 				
-		float r = p;
 		tempColor = fadingShadowMaterial1.color;
-		fadingShadowMaterial1.color = tempColor;
-		r = tempColor.a = r;
+		tempColor.a = 1;
 		fadingShadowMaterial1.color = tempColor;
 		
 		
-		float i = r;
 		tempColor = fadingFrontMaterial1.color;
-		fadingFrontMaterial1.color = tempColor;
-		i = tempColor.a = i;
+		tempColor.a = 1;
 		fadingFrontMaterial1.color = tempColor;
 		
-		float m = i;
 		tempColor = fadingUnlockStatusShadowMaterial.color;
-		fadingUnlockStatusShadowMaterial.color = tempColor;
-		m = tempColor.a = m;
+		tempColor.a = 1;
 		fadingUnlockStatusShadowMaterial.color = tempColor;
 		
 		
-		float v = m;
 		tempColor = fadingUnlockStatusMaterial.color;
-		fadingUnlockStatusMaterial.color = tempColor;
-		v = tempColor.a = v;
+		tempColor.a = 1;
 		fadingUnlockStatusMaterial.color = tempColor;
 	}
 	
@@ -263,110 +211,77 @@ public class HUDRaceOverManager : MonoBehaviour {
 		while (fadingFrontMaterial1.color.a > 0) {
 			// The last step can take alpha below 0. The block after the loop clamps it back to
 			// exactly 0.
-			float x = fadingFrontMaterial1.color.a - Time.deltaTime * fadeSpeed;
 			tempColor = fadingFrontMaterial1.color;
-		    fadingFrontMaterial1.color = tempColor;
-		    x = tempColor.a = x;
+			tempColor.a = fadingFrontMaterial1.color.a - Time.deltaTime * fadeSpeed;
 			fadingFrontMaterial1.color = tempColor;
 			
-			float y = fadingFrontMaterial1.color.a;
 			tempColor = fadingShadowMaterial3.color;
-			fadingShadowMaterial3.color = tempColor;
-			y = tempColor.a = y;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingShadowMaterial3.color = tempColor;
 			
-			float z = y;
 			tempColor = fadingFrontMaterial3.color;
-			fadingFrontMaterial3.color = tempColor;
-			z = tempColor.a = z;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingFrontMaterial3.color = tempColor;
 			
-			float d = z;
 			tempColor = fadingShadowMaterial2.color;
-			fadingShadowMaterial2.color = tempColor;
-			d = tempColor.a = d;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingShadowMaterial2.color = tempColor;
 			
 			
-			float e = d;
 			tempColor = fadingFrontMaterial2.color;
-			fadingFrontMaterial2.color = tempColor;
-			e = tempColor.a = e;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingFrontMaterial2.color = tempColor;
 					
-			float g = e;
 			tempColor = fadingShadowMaterial1.color;
-			fadingShadowMaterial1.color = tempColor;
-			g = tempColor.a = g;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingShadowMaterial1.color = tempColor;
 			
-			float k = g;
 			tempColor = fadingUnlockStatusShadowMaterial.color;
-			fadingUnlockStatusShadowMaterial.color = tempColor;
-			k = tempColor.a = k;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingUnlockStatusShadowMaterial.color = tempColor;
 			
 			
-			float t = k;
 			tempColor = fadingUnlockStatusMaterial.color;
-			fadingUnlockStatusMaterial.color = tempColor;
-			t = tempColor.a = t;
+			tempColor.a = fadingFrontMaterial1.color.a;
 			fadingUnlockStatusMaterial.color = tempColor;
 			
 			yield return null;
 		}
 		
-		float v = 0;
-		
 		tempColor = fadingShadowMaterial3.color;
-		fadingShadowMaterial3.color = tempColor;
-		v = tempColor.a = v;
+		tempColor.a = 0;
 		fadingShadowMaterial3.color = tempColor;
 		
 		
-		float w = v;
 		tempColor = fadingFrontMaterial3.color;
-		fadingFrontMaterial3.color = tempColor;
-		w = tempColor.a = w;
+		tempColor.a = 0;
 		fadingFrontMaterial3.color = tempColor;
 			
-		float p = w;
 		tempColor = fadingShadowMaterial2.color;
-		fadingShadowMaterial2.color = tempColor;
-		p = tempColor.a = p;
+		tempColor.a = 0;
 		fadingShadowMaterial2.color = tempColor;
 		
 		
-		float i = p;
 		tempColor = fadingFrontMaterial2.color;
-		fadingFrontMaterial2.color = tempColor;
-		i = tempColor.a = i;
+		tempColor.a = 0;
 		fadingFrontMaterial2.color = tempColor;
 				
-		float m = i;
 		tempColor = fadingShadowMaterial1.color;
-		fadingShadowMaterial1.color = tempColor;
-		m = tempColor.a = m;
+		tempColor.a = 0;
 		fadingShadowMaterial1.color = tempColor;
 		
 		
-		float q = m;
 		tempColor = fadingFrontMaterial1.color;
-		fadingFrontMaterial1.color = tempColor;
-		q = tempColor.a = q;
+		tempColor.a = 0;
 		fadingFrontMaterial1.color = tempColor;
 		
-		float s = q;
 		tempColor = fadingUnlockStatusShadowMaterial.color;
-		fadingUnlockStatusShadowMaterial.color = tempColor;
-		s = tempColor.a = s;
+		tempColor.a = 0;
 		fadingUnlockStatusShadowMaterial.color = tempColor;
 		
 		
-		float j = s;
 		tempColor = fadingUnlockStatusMaterial.color;
-		fadingUnlockStatusMaterial.color = tempColor;
-		j = tempColor.a = j;
+		tempColor.a = 0;
 		fadingUnlockStatusMaterial.color = tempColor;
 		
 		// Texts are disabled only after every alpha is 0, so they never vanish while still partly
@@ -422,57 +337,40 @@ public class HUDRaceOverManager : MonoBehaviour {
 	/// next start. The cached instance is cleared as well.
 	/// </summary>
 	public virtual void OnApplicationQuit () {
-		float i = 0;
-		
 		Color tempColor = fadingShadowMaterial3.color;
-		fadingShadowMaterial3.color = tempColor;
-		i = tempColor.a = i;
+		tempColor.a = 0;
 		fadingShadowMaterial3.color = tempColor;
 		
 		
-		float g = i;
 		tempColor = fadingFrontMaterial3.color;
-		fadingFrontMaterial3.color = tempColor;
-		g = tempColor.a = g;
+		tempColor.a = 0;
 		fadingFrontMaterial3.color = tempColor;
 			
-		float h = g;
 		tempColor = fadingShadowMaterial2.color;
-		fadingShadowMaterial2.color = tempColor;
-		h = tempColor.a = h;
+		tempColor.a = 0;
 		fadingShadowMaterial2.color = tempColor;
 		
 		
-		float k = h;
 		tempColor = fadingFrontMaterial2.color;
-		fadingFrontMaterial2.color = tempColor;
-		k = tempColor.a = k;
+		tempColor.a = 0;
 		fadingFrontMaterial2.color = tempColor;
 				
-		float t = k;
 		tempColor = fadingShadowMaterial1.color;
-		fadingShadowMaterial1.color = tempColor;
-		t = tempColor.a = t;
+		tempColor.a = 0;
 		fadingShadowMaterial1.color = tempColor;
 		
 		
-		float j = t;
 		tempColor = fadingFrontMaterial1.color;
-		fadingFrontMaterial1.color = tempColor;
-		j = tempColor.a = j;
+		tempColor.a = 0;
 		fadingFrontMaterial1.color = tempColor;
 		
-		float l = j;
 		tempColor = fadingUnlockStatusShadowMaterial.color;
-		fadingUnlockStatusShadowMaterial.color = tempColor;
-		l = tempColor.a = l;
+		tempColor.a = 0;
 		fadingUnlockStatusShadowMaterial.color = tempColor;
 		
 		
-		float f = l;
 		tempColor = fadingUnlockStatusMaterial.color;
-		fadingUnlockStatusMaterial.color = tempColor;
-		f = tempColor.a = f;
+		tempColor.a = 0;
 		fadingUnlockStatusMaterial.color = tempColor;
 		
 		ToggleRenderer(false);

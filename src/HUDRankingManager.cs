@@ -38,17 +38,12 @@ public class HUDRankingManager : MonoBehaviour {
 		
 		// Starts fully transparent. Like the other overlay, this changes the shared material
 		// assets.
-		float a = 0;
-		
 		Color tempColor = fadingShadowMaterial.color;
-		fadingShadowMaterial.color = tempColor;
-		a = tempColor.a = a;
+		tempColor.a = 0;
 		fadingShadowMaterial.color = tempColor;
 			
-		float b = a;
 		tempColor = fadingFrontMaterial.color;
-		fadingFrontMaterial.color = tempColor;
-		b = tempColor.a = b;
+		tempColor.a = 0;
 		fadingFrontMaterial.color = tempColor;
 	}
 	
@@ -63,16 +58,12 @@ public class HUDRankingManager : MonoBehaviour {
 		Color tempColor;
 		
 		while (fadingFrontMaterial.color.a < 1) {
-			float a = fadingFrontMaterial.color.a + Time.deltaTime * fadeSpeed;
 			tempColor = fadingFrontMaterial.color;
-		    fadingFrontMaterial.color = tempColor;
-		    a = tempColor.a = a;
+			tempColor.a = fadingFrontMaterial.color.a + Time.deltaTime * fadeSpeed;
 			fadingFrontMaterial.color = tempColor;
 			
-			float b = fadingFrontMaterial.color.a;
 			tempColor = fadingShadowMaterial.color;
-			fadingShadowMaterial.color = tempColor;
-			b = tempColor.a = b;
+			tempColor.a = fadingFrontMaterial.color.a;
 			fadingShadowMaterial.color = tempColor;
 			
 			yield return null;
@@ -80,11 +71,8 @@ public class HUDRankingManager : MonoBehaviour {
 		
 		// Only the front material is set to 1 here. The shadow keeps the last value copied in the
 		// loop, which may be slightly above 1.
-		float c = 1;
-		
 		tempColor = fadingFrontMaterial.color;
-		fadingFrontMaterial.color = tempColor;
-		c = tempColor.a = c;
+		tempColor.a = 1;
 		fadingFrontMaterial.color = tempColor;
 	}
 	
@@ -97,26 +85,19 @@ public class HUDRankingManager : MonoBehaviour {
 		Color tempColor;
 		
 		while (fadingFrontMaterial.color.a > 0) {
-			float a = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
 			tempColor = fadingFrontMaterial.color;
-		    fadingFrontMaterial.color = tempColor;
-		    a = tempColor.a = a;
+			tempColor.a = fadingFrontMaterial.color.a - Time.deltaTime * fadeSpeed;
 			fadingFrontMaterial.color = tempColor;
 			
-			float b = fadingFrontMaterial.color.a;
 			tempColor = fadingShadowMaterial.color;
-			fadingShadowMaterial.color = tempColor;
-			b = tempColor.a = b;
+			tempColor.a = fadingFrontMaterial.color.a;
 			fadingShadowMaterial.color = tempColor;
 			
 			yield return null;
 		}
 		
-		float c = 0;
-		
 		tempColor = fadingFrontMaterial.color;
-		fadingFrontMaterial.color = tempColor;
-		c = tempColor.a = c;
+		tempColor.a = 0;
 		fadingFrontMaterial.color = tempColor;
 		
 		// From here on Update stops refreshing, so the last text stays set but is transparent.
@@ -171,17 +152,12 @@ public class HUDRankingManager : MonoBehaviour {
 	}
 	
 	public virtual void OnApplicationQuit () {
-		float z = 0;
-		
 		Color tempColor = fadingShadowMaterial.color;
-		fadingShadowMaterial.color = tempColor;
-		z = tempColor.a = z;
+		tempColor.a = 0;
 		fadingShadowMaterial.color = tempColor;
 			
-		float a = z;
 		tempColor = fadingFrontMaterial.color;
-		fadingFrontMaterial.color = tempColor;
-		a = tempColor.a = a;
+		tempColor.a = 0;
 		fadingFrontMaterial.color = tempColor;
 		
 		instance = null;
