@@ -341,7 +341,7 @@ public class Car : MonoBehaviour {
 					var wrongWp = other.gameObject.GetComponent(typeof(Waypoint)) as Waypoint;
 					if(wrongWp.isCheckpoint){
 						HUDMessageManager.GetInstance().AddMessage("Wrong Checkpoint!", 1.2f);
-						SoundManager.GetInstance().PlaySound(4);
+						SoundManager.GetInstance().PlaySound((int)Sounds.Sirene);
 					}
 				}
 			}else{
@@ -372,7 +372,7 @@ public class Car : MonoBehaviour {
 				CheckpointArrow.GetInstance().SetPosition(destinationCheckpoint.transform.position, destinationCheckpoint.transform.rotation);
 				CheckpointBlinkPlane.GetInstance().SetCheckpoint(destinationCheckpoint.transform, destinationCheckpoint.transform.localScale);
 			}
-			SoundManager.GetInstance().PlaySound(5);
+			SoundManager.GetInstance().PlaySound((int)Sounds.Checkpoint);
 		}
 		if(wp.isCheckpoint){
 			//next planned checkpoint
@@ -392,7 +392,7 @@ public class Car : MonoBehaviour {
 							var currentBestLapTime = GuiSystem.GetInstance().GetCurrentTrackRecordTime();
 							if(currentBestLapTime == 0 || plapTime < currentBestLapTime){
 								HUDMessageManager.GetInstance().AddMessage("New lap record: " + GuiSystem.GetInstance().GetTimeStringFormatted(plapTime), 2.5f);
-								SoundManager.GetInstance().PlaySound(11);
+								SoundManager.GetInstance().PlaySound((int)Sounds.Karate_Ya);
 								GuiSystem.GetInstance().StoreNewLapRecord(plapTime);
 								HUDCashManager.GetInstance().AddBestLapCash(3000);
 							}

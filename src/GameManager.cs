@@ -281,7 +281,7 @@ public class GameManager : MonoBehaviour
             GameManager.GetInstance().carUnlockStatus[26] = 1;
             GameManager.GetInstance().SaveCarUnlockStatus();
 
-            SoundManager.GetInstance().StartCoroutine(SoundManager.GetInstance().PlayDelayedSound(SoundType.BUNUS_UNLOCKED, 0.9f));
+            SoundManager.GetInstance().StartCoroutine(SoundManager.GetInstance().PlayDelayedSound(SoundType.BONUS_UNLOCKED, 0.9f));
         }
 
         // Cash is added after the rank cash has been handed to HUDCashManager, so the total

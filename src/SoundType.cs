@@ -10,6 +10,6 @@ public class SoundType {
 	public const int COUNTDOWN_RACE = 3;
 	public const int FINISH_WIN = (int)Sounds.Race_won;
 	public const int FINISH_LOSE = (int)Sounds.Sirene;
-	public const int BUNUS_UNLOCKED = (int)Sounds.Race_won2;
+	public const int BONUS_UNLOCKED = (int)Sounds.Race_won2;
 	public const int BONUS_CAR_BOUGHT = (int)Sounds.Cash_Register;
 }

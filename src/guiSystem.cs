@@ -206,10 +206,10 @@ public class GuiSystem : MonoBehaviour {
 					
 					if (creditsPage == 1) {
 						creditsPage = 2;
-						SoundManager.GetInstance().PlaySound(8);
+						SoundManager.GetInstance().PlaySound((int)Sounds.Button_Click);
 						StartCoroutine(CreditsTypeText(creditsPage));
 					} else {
-						SoundManager.GetInstance().PlaySound(8);
+						SoundManager.GetInstance().PlaySound((int)Sounds.Button_Click);
 						StopAllCoroutines();
 						currentlySwitchingMenues = false;
 						ShowMainMenuDemoCar();
@@ -231,7 +231,7 @@ public class GuiSystem : MonoBehaviour {
 		// The hover sound plays only when the hovered item changes to a non-empty one, and only
 		// after hoverTime has passed.
 		if (hoverPrevious != hover && hover != string.Empty) {
-			if (Time.time > hoverTime) SoundManager.GetInstance().PlaySound(7);	
+			if (Time.time > hoverTime) SoundManager.GetInstance().PlaySound((int)Sounds.Button_Hover);	
 		}
 		
 		
@@ -594,7 +594,7 @@ public class GuiSystem : MonoBehaviour {
 			if (GameManager.GetInstance().carUnlockStatus[GameManager.GetInstance().selectedCar] == 0) {
 				
 				if (Time.time > playLockedStampSound) {
-					SoundManager.GetInstance().PlaySound(12);
+					SoundManager.GetInstance().PlaySound((int)Sounds.StampHit);
 					// Pushes the next sound time far into the future so the locked sound plays
 					// only once. ShowDemoCar sets it again when the car changes.
 					playLockedStampSound = Time.time + 1000000;
@@ -662,7 +662,7 @@ public class GuiSystem : MonoBehaviour {
 				
 				subPixelOffset = 120;
 				if (GameManager.GetInstance().mainLevelLoaded == false) {
-					if (CompoundControls.SoundButton(new Rect(formWidth - subPixelOffset, pixelOffset * 4 - 5, 240, buttonDim.y), "Loading level...")) SoundManager.GetInstance().PlaySound(11);
+					if (CompoundControls.SoundButton(new Rect(formWidth - subPixelOffset, pixelOffset * 4 - 5, 240, buttonDim.y), "Loading level...")) SoundManager.GetInstance().PlaySound((int)Sounds.Karate_Ya);
 				} else {
 					if (CompoundControls.SoundButton(new Rect(formWidth - subPixelOffset, pixelOffset * 4 - 5, 120, buttonDim.y), "Race!")) {
 						if (GameManager.GetInstance().raceMode == RaceMode.CUP) {
@@ -821,7 +821,7 @@ public class GuiSystem : MonoBehaviour {
 								GameManager.GetInstance().SavePlayerProgress();
 								
 							} else {
-								SoundManager.GetInstance().PlaySound(10);
+								SoundManager.GetInstance().PlaySound((int)Sounds.Warning);
 							}
 						}
 					}
@@ -849,7 +849,7 @@ public class GuiSystem : MonoBehaviour {
 								GameManager.GetInstance().SavePlayerProgress();
 								selectedCup++;
 								
-								SoundManager.GetInstance().PlaySound(11);
+								SoundManager.GetInstance().PlaySound((int)Sounds.Karate_Ya);
 							}
 						} else {
 							GUI.Label(new Rect(0, 200, 600, 120), "Your cash balance: " + Globals.FormatPrice(GameManager.GetInstance().playerCash), quizLabelStyle);
@@ -1170,7 +1170,7 @@ public class GuiSystem : MonoBehaviour {
 					GameManager.GetInstance().StartCoroutine(GameManager.GetInstance().BuyItem(unlockPrice));
 					StartCoroutine(SwitchMenu(MenuState.FREEDRIVE));
 					
-					SoundManager.GetInstance().StartCoroutine(SoundManager.GetInstance().PlayDelayedSound(11, 0.9f));
+					SoundManager.GetInstance().StartCoroutine(SoundManager.GetInstance().PlayDelayedSound((int)Sounds.Karate_Ya, 0.9f));
 				}
 			}
 			
@@ -1214,7 +1214,7 @@ public class GuiSystem : MonoBehaviour {
 				
 				DetectGraphicsQuality();
 				
-				SoundManager.GetInstance().StartCoroutine(SoundManager.GetInstance().PlayDelayedSound(11, 0.3f)); 
+				SoundManager.GetInstance().StartCoroutine(SoundManager.GetInstance().PlayDelayedSound((int)Sounds.Karate_Ya, 0.3f)); 
 				StartCoroutine(SwitchMenu(MenuState.MAIN)); ShowMainMenuDemoCar();
 			}
 			break;
@@ -1281,7 +1281,7 @@ public class GuiSystem : MonoBehaviour {
 			// sounds.
 			if (k == CHARS_PER_SOUND) {
 				k = 0;
-				SoundManager.GetInstance().PlaySound(8);
+				SoundManager.GetInstance().PlaySound((int)Sounds.Button_Click);
 			}
 			
 			finalStr += txt[i];
