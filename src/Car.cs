@@ -416,7 +416,7 @@ public class Car : MonoBehaviour {
 							// exist on the same object or the next line throws.
 							var potentialAi = GetComponent(typeof(AI)) as AI;
 							potentialAi.ResetAIStuckTime();
-							(potentialAi as Behaviour).enabled = true;
+							potentialAi.enabled = true;
 							potentialAi.StartCoroutine_Auto(potentialAi.EnableAI(false));
 							// Clearing the last trigger lets the AI register the same waypoint
 							// again when it drives through it.

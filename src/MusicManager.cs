@@ -71,12 +71,12 @@ public class MusicManager : MonoBehaviour
                     // Clips are loaded one at a time and written from slot 1 upward, so
                     // downloadedClips needs at least four slots; slot 0 stays free for the intro
                     // clip.
-                    AssetBundleRequest aysncrequest = assetBundle.LoadAsync(assetsToLoad[i], typeof(AudioClip));
+                    AssetBundleRequest asyncRequest = assetBundle.LoadAsync(assetsToLoad[i], typeof(AudioClip));
                     // Yielding once per frame until the request is done keeps the loading from
                     // blocking the frame.
-                    while (!aysncrequest.isDone)
+                    while (!asyncRequest.isDone)
                         yield return "";
-                    downloadedClips[i + 1] = (AudioClip)aysncrequest.asset;
+                    downloadedClips[i + 1] = (AudioClip)asyncRequest.asset;
                 }
             }
             else
@@ -96,7 +96,7 @@ public class MusicManager : MonoBehaviour
         Application.backgroundLoadingPriority = ThreadPriority.Low;
         this.musicVolume = PlayerPrefs.GetInt("MUSIC_VOLUME", 100);
         // The stored volume is 0 to 100 and AudioSource.volume is 0 to 1, so 80 becomes 0.8.
-        audio.volume = this.musicVolume * (float)0.01;
+        audio.volume = this.musicVolume * 0.01f;
 
         this.allTracksDownloaded = false;
     }
@@ -115,7 +115,7 @@ public class MusicManager : MonoBehaviour
         if (old != this.musicVolume)
         {
             PlayerPrefs.SetInt("MUSIC_VOLUME", this.musicVolume);
-            audio.volume = this.musicVolume * (float)0.01;
+            audio.volume = this.musicVolume * 0.01f;
         }
     }
 
@@ -164,7 +164,7 @@ public class MusicManager : MonoBehaviour
             // to the array below.
             int index = System.Convert.ToInt32(notPlayedSongList[UnityEngine.Random.Range(0, notPlayedSongList.length)]);
             playedSongs.Add(index);
-            return downloadedClips[index] as AudioClip;
+            return downloadedClips[index];
         }
     }
     // Update is called once per frame
@@ -186,7 +186,7 @@ public class MusicManager : MonoBehaviour
         {
             // nextMusicStartTime is refreshed every frame while music plays, so a new song starts
             // only after 0.4 seconds of silence.
-            if ((Time.time > (nextMusicStartTime + (float)0.40000)))
+            if ((Time.time > (nextMusicStartTime + 0.4f)))
             {
                 // PickRandomSong can return null when no clips are loaded, and then clip.name
                 // fails when debug logging is on.
@@ -214,7 +214,7 @@ public class MusicManager : MonoBehaviour
     public virtual void PlayIntro()
     {
         // Slot 0 of downloadedClips is the intro and is also part of the random pool.
-        audio.clip = downloadedClips[0] as AudioClip;
+        audio.clip = downloadedClips[0];
         audio.Play();
         playbackAllowed = true;
     }
@@ -230,7 +230,7 @@ public class MusicManager : MonoBehaviour
         // 0.3 second pause gives a short gap between tracks.
         this.playbackAllowed = false;
         audio.Stop();
-        yield return new WaitForSeconds((float)0.3);
+        yield return new WaitForSeconds(0.3f);
         this.playbackAllowed = true;
         yield break;
     }

@@ -15,7 +15,7 @@ public class SoundManager : MonoBehaviour
         this.soundVolume = PlayerPrefs.GetInt("VOLUME", 100);
         // Sound volume is applied to AudioListener, so it scales every sound in the game, music
         // included; 100 maps to 1.0.
-        AudioListener.volume = this.soundVolume * (float)0.01;
+        AudioListener.volume = this.soundVolume * 0.01f;
     }
 
     public virtual int GetSoundVolume()
@@ -32,7 +32,7 @@ public class SoundManager : MonoBehaviour
         if (old != this.soundVolume)
         {
             PlayerPrefs.SetInt("VOLUME", this.soundVolume);
-            AudioListener.volume = this.soundVolume * (float)0.01;
+            AudioListener.volume = this.soundVolume * 0.01f;
         }
     }
 

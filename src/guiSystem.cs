@@ -356,14 +356,14 @@ public class GuiSystem : MonoBehaviour {
 			
 			GUI.Label(new Rect(subPixelOffset + 60, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), "Total Volume:");
 			GUI.Label(new Rect(subPixelOffset + 485, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), string.Empty + tmpSoundVol + "%");
-			tmpSoundVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), (float) tmpSoundVol, 0.0f, 100.0f);
+			tmpSoundVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), tmpSoundVol, 0.0f, 100.0f);
 			SoundManager.GetInstance().SetSoundVolume(tmpSoundVol);
 
 			++i;
 			
 			GUI.Label(new Rect(subPixelOffset + 60, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), "Music Volume:");
 			GUI.Label(new Rect(subPixelOffset + 485, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), string.Empty + tmpMusicVol + "%");
-			tmpMusicVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), (float) tmpMusicVol, 0.0f, 100.0f);
+			tmpMusicVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), tmpMusicVol, 0.0f, 100.0f);
 			MusicManager.GetInstance().SetMusicVolume(tmpMusicVol);
 		
 			++i;
@@ -542,7 +542,7 @@ public class GuiSystem : MonoBehaviour {
 			if (null != currentSelectedCar) {
 				// Clicking the category jumps to the first index of that category: Monster Trucks 0, Rat
 				// Buggies 10, Heavy Trucks 20, Busses 25. The car order in carPrefabs must match these numbers.
-				if (CompoundControls.SoundButton(new Rect(subPixelOffset + 420, i * pixelOffset, 180, buttonDim.y), ((string) ("" + currentSelectedCar.GetComponent<Car>().carCategory).Replace("_", " ")))) {
+				if (CompoundControls.SoundButton(new Rect(subPixelOffset + 420, i * pixelOffset, 180, buttonDim.y), ("" + currentSelectedCar.GetComponent<Car>().carCategory).Replace("_", " "))) {
 					if (null != currentSelectedCar) {
 						switch(currentSelectedCar.GetComponent<Car>().carCategory) {
 							case CarCategory.Rat_Buggies:
@@ -1013,14 +1013,14 @@ public class GuiSystem : MonoBehaviour {
 			
 			GUI.Label(new Rect(subPixelOffset + 60, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), "Total Volume:");
 			GUI.Label(new Rect(subPixelOffset + 485, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), string.Empty + tmpSoundVol + "%");
-			tmpSoundVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), (float) tmpSoundVol, 0.0f, 100.0f);
+			tmpSoundVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), tmpSoundVol, 0.0f, 100.0f);
 			SoundManager.GetInstance().SetSoundVolume(tmpSoundVol);
 			
 			++i;
 			
 			GUI.Label(new Rect(subPixelOffset + 60, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), "Music Volume:");
 			GUI.Label(new Rect(subPixelOffset + 485, topOffset + i * pixelOffset, buttonDim.x, buttonDim.y), string.Empty + tmpMusicVol + "%");
-			tmpMusicVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), (float) tmpMusicVol, 0.0f, 100.0f);
+			tmpMusicVol = (int) GUI.HorizontalSlider(new Rect(subPixelOffset + 275, topOffset + 15 + i * pixelOffset, 200, 40), tmpMusicVol, 0.0f, 100.0f);
 			MusicManager.GetInstance().SetMusicVolume(tmpMusicVol);
 			
 			++i;
