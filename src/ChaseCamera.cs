@@ -39,12 +39,10 @@ public class ChaseCamera : MonoBehaviour {
 		
 		if(Input.GetButton ("Action Camera")) {
 		
-			var transformDirectD = target.TransformDirection(offsetPositionReverse);
-			targetPoint = target.position + transformDirectD;
+			targetPoint = target.position + target.TransformDirection(offsetPositionReverse);
 			
 		} else {
-			var transformDirect = target.TransformDirection(offsetPosition);
-			targetPoint = target.position + transformDirect;
+			targetPoint = target.position + target.TransformDirection(offsetPosition);
 		}
 		
 		

@@ -131,8 +131,7 @@ public class GameManager : MonoBehaviour
                     if (!((Car)activeCars[i]).raceFinished && ((Car)activeCars[i]).lapPointsCompare < ((Car)activeCars[j]).lapPointsCompare)
                     {            // Sorts top-down
                         Car temp = (Car)activeCars[i];
-                        Car temp2 = (Car)activeCars[j];
-                        activeCars[i] = temp2;
+                        activeCars[i] = activeCars[j];
                         activeCars[j] = temp;
                     }
                 }
@@ -676,8 +675,7 @@ public class GameManager : MonoBehaviour
         carComp.enabled = false;
 
         // isKinematic keeps the menu display car from falling or being pushed by physics.
-        bool trueFlag = true; //single statemant assign needed for unity
-        carGo.rigidbody.isKinematic = trueFlag;
+        carGo.rigidbody.isKinematic = true;
 
         return carGo;
     }

@@ -1560,9 +1560,6 @@ public class GuiSystem : MonoBehaviour {
 		
 	public virtual bool CheckLowGraphicsChip() {
 		
-		var vendor = SystemInfo.graphicsDeviceName;
-		var vendor2 = SystemInfo.graphicsDeviceVendor;
-		
 		var vendorname = SystemInfo.graphicsDeviceName.ToLower();
 		var vendorname2 = SystemInfo.graphicsDeviceVendor.ToLower();
 		
