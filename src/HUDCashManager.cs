@@ -57,14 +57,14 @@ public class HUDCashManager : MonoBehaviour
 
     public virtual void Dump()
     {
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: cash: ", cash));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: crashCash: ", crashCash));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: bestLapCash: ", bestLapCash));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: airtimeCash: ", airtimeCash));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: rankCash: ", rankCash));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: crashes: ", crashes));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: bestLaps: ", bestLaps));
-        Debug.Log(RuntimeServices.op_Addition("HUDCashManager: total cash: ", GetTotalCash()));
+        Debug.Log("HUDCashManager: cash: " + cash);
+        Debug.Log("HUDCashManager: crashCash: " + crashCash);
+        Debug.Log("HUDCashManager: bestLapCash: " + bestLapCash);
+        Debug.Log("HUDCashManager: airtimeCash: " + airtimeCash);
+        Debug.Log("HUDCashManager: rankCash: " + rankCash);
+        Debug.Log("HUDCashManager: crashes: " + crashes);
+        Debug.Log("HUDCashManager: bestLaps: " + bestLaps);
+        Debug.Log("HUDCashManager: total cash: " + GetTotalCash());
     }
 
     /// <summary>

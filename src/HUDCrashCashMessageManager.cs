@@ -64,7 +64,7 @@ public class HUDCrashCashMessageManager : MonoBehaviour
         if (Time.time > nextClearTime)
             currentAmount = 0;
         currentAmount = checked(currentAmount + amount);
-        frontText.text = shadowText.text = RuntimeServices.op_Addition(Globals.FormatPrice(currentAmount), " Crash Cash!");
+        frontText.text = shadowText.text = Globals.FormatPrice(currentAmount) + " Crash Cash!";
         nextClearTime = Time.time + 2f;
         // Shows at full alpha for displayTime seconds before fading.
         fadeOutTime = Time.time + displayTime;

@@ -99,7 +99,7 @@ public class HUDLapsManager : MonoBehaviour
         // for example, "Lap 3/3" rather than "Lap 4/3". GameManager and playerCarScript must exist
         // while the display is updating.
         currentLap = Mathf.Clamp(GameManager.GetInstance().playerCarScript.lap, 0, GameManager.GetInstance().lapsToDrive);
-        displayText = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Lap ", currentLap), "/"), (object)GameManager.GetInstance().lapsToDrive);
+        displayText = "Lap " + currentLap + "/" + GameManager.GetInstance().lapsToDrive;
         frontText.text = shadowText.text = displayText;
         nextUpdate = Time.time + nextUpdateInterval;
     }

@@ -28,20 +28,20 @@ public class iAd4UnityDemo : MonoBehaviour
 		{
 			iAd4Unity.HideBanner();
 			// Logged after hiding, so the output shows the state right after the call.
-			Debug.Log(RuntimeServices.op_Addition("Ad is visible? ", iAd4Unity.IsBannerVisible()));
+			Debug.Log("Ad is visible? " + iAd4Unity.IsBannerVisible());
 			hasHidden = true;
 		}
 		else if (Time.timeSinceLevelLoad > 25f && !hasShown)
 		{
 			iAd4Unity.ShowBanner();
 			hasShown = true;
-			Debug.Log(RuntimeServices.op_Addition("Ad is visible? ", iAd4Unity.IsBannerVisible()));
+			Debug.Log("Ad is visible? " + iAd4Unity.IsBannerVisible());
 		}
 		else if (Time.timeSinceLevelLoad > 35f && !hasChangedPosition)
 		{
 			iAd4Unity.ShowBannerWithPosition(iAd4Unity.BannerPosition.BottomCenter);
 			hasChangedPosition = true;
-			Debug.Log(RuntimeServices.op_Addition("Ad is visible? ", iAd4Unity.IsBannerVisible()));
+			Debug.Log("Ad is visible? " + iAd4Unity.IsBannerVisible());
 		}
 	}
 

@@ -11,9 +11,6 @@ namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices
 	{
-		static string Str(object o) { return o == null ? "" : Convert.ToString(o, CultureInfo.InvariantCulture); }
-		public static string op_Addition(string a, string b) { return a + b; }
-		public static string op_Addition(string a, object b) { return a + Str(b); }
 		public static int UnboxInt32(object o) { return Convert.ToInt32(o, CultureInfo.InvariantCulture); }
 	}
 }
