@@ -1145,7 +1145,7 @@ public class GuiSystem : MonoBehaviour {
 			GUI.DrawTexture(new Rect(subPixelOffset - 50, 110, 200, 200), lockedStamp, ScaleMode.StretchToFill);
 			
 			// Free driving needs cup index 1 unlocked and this much cash. The same two conditions
-			// gate the button at line 1114.
+			// gate the Unlock Free Driving button below.
 			int unlockPrice = 500000;
 			
 			string unlockText = "\n\n";
@@ -1498,8 +1498,8 @@ public class GuiSystem : MonoBehaviour {
 	
 	public virtual void ShowMainMenuDemoCar() {
 		// The upper bound of the integer Random.Range is exclusive, so only cars 0..24 can appear
-		// here. Cars 25 and up, which line 647 treats as buses, are never picked as the main menu
-		// demo car.
+		// here. Cars 25 and up, which the car selection treats as buses, are never picked as the
+		// main menu demo car.
 		GameManager.GetInstance().selectedCar = Random.Range(0, 25);
 		StartCoroutine(ShowDemoCar(false)); 		
 	}
