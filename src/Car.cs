@@ -351,11 +351,11 @@ public class Car : MonoBehaviour {
 					lastDestination = destination;
 					destination = WaypointManager.instance.GetNextWaypoint(destination);
 					var myWpDest = destination.GetComponent(typeof(Waypoint)) as Waypoint;
-					var wideWidth = myWpDest.driveThroughCenter;
+					var center = myWpDest.driveThroughCenter;
 					var width = myWpDest.driveThroughWidth;
 					// AI cars aim at a random point inside the next waypoint's drive-through
 					// width, offset from its center, so they do not all follow one line.
-					destinationPoint = destination.transform.TransformPoint(Vector3.right * (wideWidth + UnityEngine.Random.Range(-width, width)));
+					destinationPoint = destination.transform.TransformPoint(Vector3.right * (center + UnityEngine.Random.Range(-width, width)));
 					GetspeedLimiterFromDestination();
 				}
 			}

@@ -12,8 +12,8 @@ public class OnCollisionPlaySound : MonoBehaviour
         float relativeVelocityLength = collision.relativeVelocity.magnitude;
         // Layer 9 is the only layer that makes a sound, and only hits faster than 0.6 count, so
         // light contact stays quiet.
-        if ((collision.gameObject.layer == 9 
-            && (!(relativeVelocityLength <= 0.6f) && Time.time > nextAllowedCollisionTime)))
+        if (collision.gameObject.layer == 9 
+            && relativeVelocityLength > 0.6f && Time.time > nextAllowedCollisionTime)
         {
             audio.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
             // The volume grows with impact speed: at 4 units per second it is 0.7 + 0.2 = 0.9, and

@@ -1560,14 +1560,14 @@ public class GuiSystem : MonoBehaviour {
 		
 	public virtual bool CheckLowGraphicsChip() {
 		
-		var vendorname = SystemInfo.graphicsDeviceName.ToLower();
-		var vendorname2 = SystemInfo.graphicsDeviceVendor.ToLower();
+		var deviceName = SystemInfo.graphicsDeviceName.ToLower();
+		var vendorName = SystemInfo.graphicsDeviceVendor.ToLower();
 		
 		bool returnval = false;
 		
-		if (vendorname2.Contains("intel") || vendorname2 == "sis") returnval = true;
-		else if (vendorname.Contains("geforce")) {
-			if (vendorname.Contains("5200") || vendorname.Contains("5500") || vendorname.Contains("6100")) returnval = true;
+		if (vendorName.Contains("intel") || vendorName == "sis") returnval = true;
+		else if (deviceName.Contains("geforce")) {
+			if (deviceName.Contains("5200") || deviceName.Contains("5500") || deviceName.Contains("6100")) returnval = true;
 		}
 		
 		return returnval;
